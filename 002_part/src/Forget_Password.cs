@@ -1,0 +1,54 @@
+using UnityEngine;
+using UnityEngine.UI;
+using SimpleJSON;
+
+/// <summary>
+/// Sends a password reset request for the typed email and shows the server's "Message" text in
+/// txtmsg.
+/// </summary>
+public class Forget_Password : MonoBehaviour {
+
+	public InputField txtEmail;
+	public Text txtmsg;
+
+
+	// Use this for initialization
+	void Start () {
+	
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+    public void Back()
+    {
+        Application.LoadLevel("Login");
+    }
+
+	public void ForgetPassword()
+	{
+
+		StartCoroutine (ServiceHelper.GetForgetPassword (txtEmail.text, (www) => 
+			{
+
+			string msg = string.Empty;
+			Debug.Log (www.ToString());
+			var obj = JSON.Parse(www.ToString());
+			int success = obj["success"].AsInt;
+			msg = obj["Message"].Value;
+
+			txtmsg.text =msg;
+
+
+				
+			}
+		)
+		);
+
+
+
+	}
+
+}
