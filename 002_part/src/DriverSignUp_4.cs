@@ -66,7 +66,30 @@ public class DriverSignUp_4 : MonoBehaviour {
 
 	public void CreateDriver()
 	{
-    }
+		msg.text = string.Empty;
+		StartCoroutine(ServiceHelper.GetInsertUpdateDriver(1, 0, UserID, DriverStatus.value,
+			System.Convert.ToInt32(DriverSignUp_3.CreditLimit), System.Convert.ToDateTime(DriverSignUp_3.DateOfBirth),
+			DriverSignUp_3.CreditCardNumber, System.Convert.ToDateTime(DriverSignUp_3.CreditCardExpireDate),
+			System.Convert.ToInt32(DriverSignUp_3.CreditCardSecurityCode), DriverSignUp_3.DriverLicense, false,
+			txtLocation.text, System.DateTime.Now, string.Empty, string.Empty, string.Empty, (string www) =>
+			{
+				Debug.Log(www.ToString());
+				JSONNode N = JSON.Parse(www.ToString());
+				if (N != null)
+				{
+					if (N["success"].AsInt == 1)
+					{
+						DrverID = N["ID"].AsInt;
+						DriverCurrentLocation = txtLocation.text;
+						Application.LoadLevel("DriverViewTripList");
+					}
+					else
+					{
+						msg.text = "Driver creation failed.";
+					}
+				}
+			}));
+	}
 
 	private void ClearAllAutoCompleteText()
 	{

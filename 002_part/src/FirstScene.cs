@@ -393,6 +393,14 @@ public Text btnAuTo3Text;
         PanDelivryType.SetActive(false);
 
     }
+    public void LandFill()
+    {
+        ServiceHelper.IsLandFill = 1;
+        ShowAddress = true;
+        PanAddress.SetActive(true);
+        PanDelivryType.SetActive(false);
+        GetNearestLandFill();
+    }
     public void DeliveryToAnywhere()
     {
         ShowAddress = true;

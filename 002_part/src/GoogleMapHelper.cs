@@ -9,6 +9,8 @@ using System.Security.Cryptography.X509Certificates;
 
 public class GoogleMapHelper : MonoBehaviour {
 
+    public static string MapsUrl = "https://maps.googleapis.com/maps/api/";
+
     // Use this for initialization
     void Start () {
 
@@ -53,7 +55,7 @@ public class GoogleMapHelper : MonoBehaviour {
 
             // The coordinates go into the query as given, so they must already be in the "lat,lon"
             // text form the service accepts.
-            string Url = "https://maps.googleapis.com/maps/api/distancematrix/xml?origins=" + startlat + "," + startlon + "&destinations=" + endlat + "," + endlon + "&key=" + selectedGoogleMapKey;
+            string Url = MapsUrl + "distancematrix/xml?origins=" + startlat + "," + startlon + "&destinations=" + endlat + "," + endlon + "&key=" + selectedGoogleMapKey;
             Debug.Log("Google Link: " + Url.Replace(selectedGoogleMapKey, "***"));
             XmlDocument doc = new XmlDocument();
             // With no resolver, loading the response cannot fetch external entities or DTDs it
@@ -111,7 +113,7 @@ public class GoogleMapHelper : MonoBehaviour {
                     return error == SslPolicyErrors.None;
                 };
 
-                string Url = "https://maps.googleapis.com/maps/api/distancematrix/xml?origins=" + startPoint + "&destinations=" + endPoint + "&key=" + selectedGoogleMapKey;
+                string Url = MapsUrl + "distancematrix/xml?origins=" + startPoint + "&destinations=" + endPoint + "&key=" + selectedGoogleMapKey;
                 Debug.Log("Google Link: " + Url.Replace(selectedGoogleMapKey, "***"));
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
@@ -159,7 +161,7 @@ public class GoogleMapHelper : MonoBehaviour {
             };
 
             // The input text is not URL-encoded, so spaces or '&' in it change the query.
-            string Url = "https://maps.googleapis.com/maps/api/place/queryautocomplete/xml?key=" + selectedGoogleMapKey + "&input=" + LocationTxt + "&location=" + latitude + "," + longitude + "&radius=100";
+            string Url = MapsUrl + "place/queryautocomplete/xml?key=" + selectedGoogleMapKey + "&input=" + LocationTxt + "&location=" + latitude + "," + longitude + "&radius=100";
             Debug.Log("Google Link: " + Url.Replace(selectedGoogleMapKey, "***"));
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
@@ -198,7 +200,7 @@ public class GoogleMapHelper : MonoBehaviour {
     {
         string complete_address = string.Empty;
 
-        string url = string.Format("http://maps.googleapis.com/maps/api/geocode/xml?latlng={0},{1}&sensor=false",
+        string url = string.Format(MapsUrl + "geocode/xml?latlng={0},{1}&sensor=false",
                                     latitude, longitude);
         Debug.Log("Google Link: " + url);
         XElement xml = XElement.Load(url);
@@ -234,7 +236,7 @@ public class GoogleMapHelper : MonoBehaviour {
                     return error == SslPolicyErrors.None;
                 };
 
-                string Url = "https://maps.googleapis.com/maps/api/distancematrix/xml?origins=" + origins + "&destinations=" + destinations + "&key=" + selectedGoogleMapKey;
+                string Url = MapsUrl + "distancematrix/xml?origins=" + origins + "&destinations=" + destinations + "&key=" + selectedGoogleMapKey;
                 Debug.Log("Google Link: " + Url.Replace(selectedGoogleMapKey, "***"));
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
@@ -263,7 +265,7 @@ public class GoogleMapHelper : MonoBehaviour {
             // Spaces become '+' so a multi-word place stays one query value, e.g. "Main St"
             // becomes "Main+St".
             Place = Place.Trim().Replace(" ", "+");
-            string Url = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + Place;
+            string Url = MapsUrl + "geocode/xml?address=" + Place;
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.Load(Url);
@@ -286,7 +288,7 @@ public class GoogleMapHelper : MonoBehaviour {
         {
 
             Place = Place.Trim().Replace(" ", "+");
-            string Url = "https://maps.googleapis.com/maps/api/geocode/xml?address=" + Place;
+            string Url = MapsUrl + "geocode/xml?address=" + Place;
             XmlDocument doc = new XmlDocument();
             doc.XmlResolver = null;
             doc.Load(Url);

@@ -336,7 +336,7 @@ public class Login : MonoBehaviour
             }
             else if (TripID > 0)
             {
-                UpdateTripByUserID(UserID, TripID);
+                UpdateTripByUserID(ServiceHelper.CurrentUserID, TripID);
                 imgLoader.enabled = false;
                 imgLoaderBackground.enabled = false;
             }

@@ -267,10 +267,10 @@ public class ServiceHelper : MonoBehaviour
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWWForm form = new WWWForm();
-        form.AddField("var1", "1");
-        form.AddField("var2", "2");
+        form.AddField("DriverID", DriverID.ToString());
+        form.AddField("ImageType", ImageType);
+        form.AddBinaryData("file", image, DriverID + ".jpg", "image/jpeg");
         Dictionary<string, string> headers = form.headers;
-        headers["Content-Type"] = "multipart/form-data";
         WWW www = new WWW(PostURL, form.data, headers);
         yield return www;
 

@@ -329,6 +329,7 @@ public class User_SignUp_1 : MonoBehaviour
 
     public void Save()
     {
+        SaveUser();
     }
 
     private bool SaveUser()
@@ -441,6 +442,7 @@ public class User_SignUp_1 : MonoBehaviour
 
     public void CheckName()
     {
+        CheckUserNameAvailability();
     }
 
 }

@@ -44,7 +44,9 @@ public class User_SignUp_2 : MonoBehaviour
     }
     public void Save()
     {
-        if (SaveUser())
+        SaveUser((bool saved) =>
+        {
+        if (saved)
         {
             if (FirstScene.TripID > 0)
             {
@@ -66,6 +68,7 @@ public class User_SignUp_2 : MonoBehaviour
         {
             msg.text = "Please try again later.";
         }
+        });
     }
 
     public void ClearAddressDetails()
@@ -78,31 +81,26 @@ public class User_SignUp_2 : MonoBehaviour
         txtPostalcode.text = string.Empty;
     }
 
-    private bool SaveUser()
+    private void SaveUser(Action<bool> done)
     {
-        bool success = false;
         try
         {
-            object[] arrayPass = new object[]{
-				
-				"@Mod","1",
-				"@UserID",null,
-				"@UserName",User_SignUp_1.username,
-				"@Password",User_SignUp_1.passwprd,
-				"@FirstName",User_SignUp_1.fname,
-				"@LastName",User_SignUp_1.lname,
-				"@Phone",User_SignUp_1.phone,
-				"@Address",this.txtAddress.text,
-				"@City",this.txtCity.text,
-				"@ProvinceState",this.txtState.text,
-				"@Country",this.txtCountry.text,
-				"@PostalCode",this.txtPostalcode.text,
-				"@CreatedDate",DateTime.Now
-            };
+            StartCoroutine(ServiceHelper.GetInserUpdateUser(1, 0, User_SignUp_1.username, User_SignUp_1.passwprd, User_SignUp_1.fname,
+                User_SignUp_1.lname, User_SignUp_1.phone, this.txtAddress.text, this.txtCity.text, this.txtState.text,
+                this.txtCountry.text, this.txtPostalcode.text, DateTime.Now, (string www) =>
+                {
+                    Debug.Log(www.ToString());
+                    var N = SimpleJSON.JSON.Parse(www.ToString());
+                    bool success = N != null && N["success"].AsInt == 1;
+                    if (success)
+                    {
+                        UserID = N["ID"].AsInt;
+                    }
+                    done(success);
+                }));
         }
         catch (Exception ex)
         {
         }
-        return success;
     }
 }

@@ -62,10 +62,10 @@ public class User_Signed_Drivers : MonoBehaviour
                     AddListenerNO(buttonNO, DriverID, TripId);
 
                     // DOWNLOAD DRIVER IMAGE ===========================                    
-                    StartCoroutine(LoadDriverProfilePic(DriverID, carImage));
+                    StartCoroutine(LoadDriverProfilePic(DriverID, driverImage));
 
                     // DOWNLOAD CAR IMAGE ===========================                    
-                    StartCoroutine(LoadDriverCarPic(DriverID, driverImage));
+                    StartCoroutine(LoadDriverCarPic(DriverID, carImage));
                 }
             }
 

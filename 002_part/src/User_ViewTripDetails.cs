@@ -226,7 +226,7 @@ public class User_ViewTripDetails : MonoBehaviour {
 				paypalurl=paypalurl+"&item_name="+item_name;
 				paypalurl=paypalurl+"&amount="+Fare;
 				paypalurl=paypalurl+"&currency_code="+currency_code;
-				paypalurl=paypalurl+"&return="+ServiceHelper.SiteUrl+"/paypal/ipn?tripId="+Fare;
+				paypalurl=paypalurl+"&return="+ServiceHelper.SiteUrl+"/paypal/ipn?tripId="+TripID;
 				paypalurl=paypalurl+"&cancel_return="+ServiceHelper.SiteUrl+"/paypal/cancel";
 				paypalurl=paypalurl+"&notify_url="+ServiceHelper.SiteUrl+"/paypal/notify";
 
@@ -284,7 +284,7 @@ public class User_ViewTripDetails : MonoBehaviour {
 		string maptype=(IsRoadMap==1)?MapType.roadmap.ToString():MapType.satellite.ToString();
 		// The 638x395 size matches the texture created below. The red "D" marker sits at the
 		// trip's Lat/Lng from the last LoadData.
-		string url="http://maps.googleapis.com/maps/api/staticmap?zoom="+zoom+"&size=638x395&maptype="+maptype+"&markers=color:red|label:D|"+lat+","+lng+"&sensor=false";
+		string url=GoogleMapHelper.MapsUrl+"staticmap?zoom="+zoom+"&size=638x395&maptype="+maptype+"&markers=color:red|label:D|"+lat+","+lng+"&sensor=false";
 		Debug.Log(url);
 		var req = new HTTP.Request ("GET", url,true);
 		req.Send ();

@@ -85,6 +85,7 @@ public class test_scene_scrollview : MonoBehaviour {
 					rectTransform.sizeDelta = mypos;
 					int Paid=Convert.ToInt16(resp1[i]["Paid"].Value);
 					Button btnGo = newButton.GetComponent<ctl_UserTripItem> ().btnGo;
+					AddListenerNO(btnGo, newButton);
 					
 					
 					newButton.GetComponent<ctl_UserTripItem> ().TripID=Convert.ToInt64(resp1[i]["TripID"].Value);
