@@ -131,6 +131,7 @@ public Text btnAuTo3Text;
         ServiceHelper.IsLandFill = 0;
         ServiceHelper.IsRideShare = 0;
         GetDriverCurrentLocation();
+        SetUpGPS();
     }
 
     /// <summary>
@@ -451,7 +452,7 @@ public Text btnAuTo3Text;
         if (distance > 0)
         {
 
-            StartCoroutine(ServiceHelper.CreateTrip(1, 0, null, null, null, 0, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 0, string.Empty, string.Empty, startPoint, endPoint, DateTime.Now, 0, string.Empty, delegate(string www)
+            StartCoroutine(ServiceHelper.CreateTrip(1, 0, null, null, null, distance, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 0, string.Empty, string.Empty, startPoint, endPoint, DateTime.Now, 0, string.Empty, delegate(string www)
             {
                 Debug.Log(www.ToString());
                 var N = JSON.Parse(www.ToString());
