@@ -62,7 +62,9 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
-        public string text = string.Empty;
+        string value = string.Empty;
+        /// <summary>Null is kept as empty text, as Unity's Text does.</summary>
+        public string text { get { return value; } set { this.value = value ?? string.Empty; } }
         public FontStyle fontStyle;
     }
 
@@ -97,7 +99,8 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public string text = string.Empty;
+        string value = string.Empty;
+        public string text { get { return value; } set { this.value = value ?? string.Empty; } }
     }
 
     public class Dropdown : Selectable
