@@ -62,6 +62,8 @@ public abstract class PlayerTest
     }
 
     protected static string Scene { get { return Runtime.SceneName; } }
+    /// <summary>The hours in which fares and shipping triple.</summary>
+    protected static bool Night { get { return DateTime.Now.Hour > 20 || DateTime.Now.Hour < 8; } }
     protected static T Field<T>(string name) { return (T)Runtime.Scene.GetType().GetField(name).GetValue(Runtime.Scene); }
 
     /// <summary>The text a field of the scene's script shows.</summary>

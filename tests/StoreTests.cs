@@ -7,8 +7,6 @@ using Xunit;
 /// <summary>Jobs 24 and 25: the stores near the user, a store's products, the cart and the order.</summary>
 public class StoreTests : PlayerTest
 {
-    static bool Night { get { return DateTime.Now.Hour > 20 || DateTime.Now.Hour < 8; } }
-
     [Fact]
     public void StoresLoadPageByPageNearestFirstAndOneOpensItsProducts()
     {

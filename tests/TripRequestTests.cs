@@ -118,7 +118,6 @@ public class TripRequestTests : PlayerTest
         Assert.Equal(trips, Api("GetTripStatusCount")["Count"].AsInt);
     }
 
-    static bool Night { get { return DateTime.Now.Hour > 20 || DateTime.Now.Hour < 8; } }
     static string Fare(decimal day) { return "$ " + Convert.ToInt32(Night ? day * 3 : day); }
 
     [Fact]
@@ -146,6 +145,11 @@ public class TripRequestTests : PlayerTest
         Assert.Equal("(Need suv) for A lamp", sent["GoodDescription"].Value);
         Assert.Equal((3 * 1.2m * 0.65m + 3) * (Night ? 3 : 1), decimal.Parse(sent["EstimatedFare"].Value));
         Assert.Equal(0, FirstScene.TripID);
+        ServiceHelper.CurrentUserID = 0;
+        Do("scene SecondScene", "click Login");
+        Assert.Equal("Login", Scene);
+        Do("scene SecondScene", "click Restart");
+        Assert.Equal("FirstScene", Scene);
     }
 
     [Fact]

@@ -79,7 +79,7 @@ namespace UnityEngine
             get
             {
                 lock (requests)
-                    return pendingLevel != null || behaviours.Any(b => !b.started) || requests.Any(r => !r.observed);
+                    return pendingLevel != null || behaviours.Any(b => !b.started && b.enabled) || requests.Any(r => !r.observed);
             }
         }
 

@@ -144,6 +144,13 @@ namespace UnityEngine
     {
         internal bool started;
 
+        internal override Component CloneFor(GameObject go)
+        {
+            MonoBehaviour copy = (MonoBehaviour)base.CloneFor(go);
+            copy.started = false;
+            return copy;
+        }
+
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
         public void Invoke(string methodName, float time) { Runtime.AddTimer(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.AddTimer(this, methodName, time, repeatRate); }
