@@ -269,7 +269,7 @@ public class ServiceHelper : MonoBehaviour
         WWWForm form = new WWWForm();
         form.AddField("DriverID", DriverID.ToString());
         form.AddField("ImageType", ImageType);
-        form.AddBinaryData("file", image, DriverID + ".jpg", "image/jpeg");
+        form.AddBinaryData("file", image, DriverID + ".jpg");
         Dictionary<string, string> headers = form.headers;
         WWW www = new WWW(PostURL, form.data, headers);
         yield return www;
