@@ -123,7 +123,6 @@ namespace UnityEngine
                 if (c.done || c.owner.destroyed) continue;
                 bool ready = c.waitingOn == null ? c.yieldFrame < FrameCount
                     : c.waitingOn is WWW w ? w.isDone
-                    : c.waitingOn is Coroutine inner ? inner.done
                     : c.yieldFrame < FrameCount;
                 if (ready) Step(c);
             }
@@ -172,8 +171,6 @@ namespace UnityEngine
         {
             timers.Add(new Timer { owner = owner, method = method, due = GameTime + delay, repeat = repeat });
         }
-
-        internal static void CancelTimers(MonoBehaviour owner) { timers.RemoveAll(t => t.owner == owner); }
 
         internal static Task<T> Track<T>(Task<T> task)
         {

@@ -41,7 +41,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         public readonly RectTransform transform;
         public bool activeSelf { get; private set; } = true;
-        public bool activeInHierarchy { get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
         public GameObject gameObject { get { return this; } }
 
         public GameObject() : this("GameObject") { }
@@ -128,7 +127,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
     }
 
-    public class Coroutine : YieldInstruction
+    public class Coroutine
     {
         internal IEnumerator routine;
         internal MonoBehaviour owner;
@@ -136,8 +135,6 @@ namespace UnityEngine
         internal int yieldFrame;
         internal bool done;
     }
-
-    public class YieldInstruction { }
 
     public class MonoBehaviour : Behaviour
     {
@@ -153,7 +150,6 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Runtime.StartCoroutine(this, routine); }
         public void Invoke(string methodName, float time) { Runtime.AddTimer(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Runtime.AddTimer(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Runtime.CancelTimers(this); }
     }
 
     public class Transform : Component, IEnumerable
@@ -221,7 +217,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
-        public static Color black { get { return new Color(0, 0, 0, 1); } }
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
 
@@ -234,10 +229,10 @@ namespace UnityEngine
         public override string ToString() { return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a); }
     }
 
-    public enum KeyCode { None, Escape, Return, Space, Backspace }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum RuntimePlatform { LinuxPlayer, WindowsEditor, OSXEditor, WindowsPlayer, OSXPlayer, Android, IPhonePlayer }
-    public enum UserAuthorization { WebCam, Microphone }
+    public enum KeyCode { None, Escape }
+    public enum FontStyle { Normal, Bold }
+    public enum RuntimePlatform { LinuxPlayer, WindowsEditor, OSXEditor, WindowsPlayer, OSXPlayer, Android }
+    public enum UserAuthorization { WebCam }
     public enum LocationServiceStatus { Stopped, Initializing, Running, Failed }
 
     public static class Debug
@@ -249,7 +244,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return Runtime.FrameTime; } }
-        public static float time { get { return Runtime.GameTime; } }
         public static int frameCount { get { return Runtime.FrameCount; } }
     }
 
@@ -397,11 +391,10 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            return new Sprite { texture = texture, rect = rect, name = "picture " + texture.width + "x" + texture.height };
+            return new Sprite { texture = texture, name = "picture " + texture.width + "x" + texture.height };
         }
     }
 
@@ -415,17 +408,14 @@ namespace UnityEngine
     {
         public static WebCamDevice[] devices { get { return new[] { new WebCamDevice { name = "Stand-in Camera" } }; } }
         public bool isPlaying { get; private set; }
-        public string deviceName { get; private set; }
 
         public WebCamTexture(string deviceName, int requestedWidth, int requestedHeight, int requestedFPS)
         {
-            this.deviceName = deviceName;
             width = requestedWidth;
             height = requestedHeight;
         }
 
         public void Play() { isPlaying = true; }
-        public void Stop() { isPlaying = false; }
         public Color[] GetPixels() { return Enumerable.Repeat(Color.grey, width * height).ToArray(); }
     }
 
