@@ -18,8 +18,6 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return o != null && !o.destroyed; }
 
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-
         public static Object Instantiate(Object original)
         {
             if (original is GameObject go) return go.Clone(null);
@@ -43,7 +41,6 @@ namespace UnityEngine
         public bool activeSelf { get; private set; } = true;
         public GameObject gameObject { get { return this; } }
 
-        public GameObject() : this("GameObject") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -215,7 +212,6 @@ namespace UnityEngine
     {
         public float r, g, b, a;
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white { get { return new Color(1, 1, 1, 1); } }
         public static Color red { get { return new Color(1, 0, 0, 1); } }
         public static Color grey { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
