@@ -239,10 +239,14 @@ public class TripTests : PlayerTest
     {
         NewTrip(10228, fare: "12.5");
         long multi = NewTrip(10228, Tower, CityHall + "|" + Zoo, "30");
+        DeliveryServer.Billing.Approves = true;
+        Api("GetAuthorizeddotnetExpress?TripID=" + multi);
         int count = Api("GetUserTrip?UserID=10228").Count;
         Do("scene test_scene_scrollview");
         var rows = Rows("Panel");
         Assert.Equal(count, rows.Count);
+        Assert.Equal("PaidCheck", rows[0].GetComponent<ctl_UserTripItem>().imgPaid.sprite.name);
+        Assert.Equal("UnPaidCircle", rows[1].GetComponent<ctl_UserTripItem>().imgPaid.sprite.name);
         string first = rows[0].GetComponent<ctl_UserTripItem>().txtItemContent.text;
         Assert.Equal("$30A box\nWaiting for You To Confirm\nFrom: " + Tower + "\nTo: " + CityHall + "\n" + Zoo, first);
         Do("press Panel/0/btnGo");

@@ -119,9 +119,9 @@ public class test_scene_scrollview : MonoBehaviour {
 					
 					
 					if(Paid==0){
-						newButton.GetComponent<ctl_UserTripItem> ().imgPaid.sprite=PaidCheck;
-					}else{
 						newButton.GetComponent<ctl_UserTripItem> ().imgPaid.sprite=UnPaidCircle;
+					}else{
+						newButton.GetComponent<ctl_UserTripItem> ().imgPaid.sprite=PaidCheck;
 					}
 					
 					newButton.GetComponent<ctl_UserTripItem> ().txtItemContent.text = txtInfo;
