@@ -121,9 +121,7 @@ namespace UnityEngine
             foreach (Coroutine c in coroutines.ToList())
             {
                 if (c.done || c.owner.destroyed) continue;
-                bool ready = c.waitingOn == null ? c.yieldFrame < FrameCount
-                    : c.waitingOn is WWW w ? w.isDone
-                    : c.yieldFrame < FrameCount;
+                bool ready = c.waitingOn is WWW w ? w.isDone : c.yieldFrame < FrameCount;
                 if (ready) Step(c);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);

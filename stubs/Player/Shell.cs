@@ -138,14 +138,15 @@ namespace Player
             for (int i = 1; i < names.Length; i++)
             {
                 BindingFlags flags = (i == 1 ? BindingFlags.Static : BindingFlags.Instance) | BindingFlags.Public;
-                MemberInfo member = type.GetField(names[i], flags) ?? (MemberInfo)type.GetProperty(names[i], flags) ?? throw new ArgumentException("no member " + names[i]);
-                Type memberType = member is FieldInfo fi ? fi.FieldType : ((PropertyInfo)member).PropertyType;
-                object current = member is FieldInfo f1 ? f1.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+                FieldInfo field = type.GetField(names[i], flags);
+                PropertyInfo property = field == null ? type.GetProperty(names[i], flags) ?? throw new ArgumentException("no member " + names[i]) : null;
+                Type memberType = field?.FieldType ?? property.PropertyType;
+                object current = field != null ? field.GetValue(target) : property.GetValue(target);
                 if (i == names.Length - 1)
                     current = Convert.ChangeType(value, memberType, CultureInfo.InvariantCulture);
                 else if (current == null)
                     current = Activator.CreateInstance(memberType);
-                if (member is FieldInfo f2) f2.SetValue(target, current); else ((PropertyInfo)member).SetValue(target, current);
+                if (field != null) field.SetValue(target, current); else property.SetValue(target, current);
                 target = current;
                 type = memberType;
             }
