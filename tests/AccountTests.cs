@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -88,23 +89,27 @@ public class AccountTests : PlayerTest
     [Fact]
     public void SignUpCreatesTheAccountAttachesAPendingTripAndOpensTheTrips()
     {
-        string email = NewEmail();
+        string email = "cam+" + NewEmail(), password = "pw+12&34";
         long trip = LoneTrip();
         FirstScene.TripID = trip;
         Do("scene User_SignUp_1");
         Assert.Equal("Create", Text("btnCreateUser"));
-        Do(SignUpFields(email));
+        Do(SignUpFields(email, password, password));
         Do("click SignUp_Address");
         Assert.Equal("User_MyTrip", Scene);
-        long user = Api("GetLogin?username=" + email + "&password=pw1234")["ID"].AsInt;
+        long user = Api("GetLogin?username=" + Uri.EscapeDataString(email) + "&password=" + Uri.EscapeDataString(password))["ID"].AsInt;
         Assert.True(user > 0);
         Assert.Equal(user, TripOwner(trip));
+        ServiceHelper.CurrentUserID = 0;
+        Do("scene Login", "set txtEmail " + email, "set txtPassword " + password, "click PostRequest");
+        Assert.Equal("User_MyTrip", Scene);
+        Assert.Equal(user, ServiceHelper.CurrentUserID);
     }
 
     [Fact]
     public void SignUpRefusesMissingFieldsABadEmailAMismatchAndATakenName()
     {
-        string taken = NewEmail();
+        string taken = "cam+" + NewEmail();
         NewUser(taken);
         Do("scene User_SignUp_1", "set txtFname Cam", "click SignUp_Address");
         Assert.Equal("**All fields are required!!", Text("msg"));
@@ -133,6 +138,7 @@ public class AccountTests : PlayerTest
             "static UserDetailsInfo.objGetUserDetails.Phone 4035550123", "scene User_SignUp_1");
         Assert.Equal("Update", Text("btnCreateUser"));
         Assert.Equal(email, Text("txtUsername"));
+        Assert.Equal("", Text("txtPassword"));
         Assert.False(Field<InputField>("txtUsername").enabled);
         Do("set txtPassword newpass", "set txtPasswordConfirm newpass", "click SignUp_Address");
         Assert.Equal("User_MyTrip", Scene);
@@ -201,7 +207,9 @@ public class AccountTests : PlayerTest
         long user = DriverSignUp_2.UserID;
         Assert.Equal(user, Api("GetLogin?username=" + email + "&password=pw42")["ID"].AsInt);
 
-        Do("set txtDOB 1988-04-05", "set txtDriverLicense D-42", "set txtCarYear 2018", "set ddlCartype SUV", "click Create");
+        Do("set txtDOB someday", "set txtDriverLicense D-42", "set txtCarYear 2018", "set ddlCartype SUV", "click Create");
+        Assert.Equal("** Invalid birth date.", Text("msg"));
+        Do("set txtDOB 1988-04-05", "click Create");
         Assert.Equal("DriverSignup_Picture", Scene);
         long driver = DriverSignUp_5.DrverID;
         Assert.Equal(driver, Api("GetDriverIDByUserID?UserID=" + user)["ID"].AsInt);
@@ -217,6 +225,10 @@ public class AccountTests : PlayerTest
         Runtime.Settle();
         Assert.Null(photo.error);
         Assert.Equal(500, photo.texture.width);
+        ServiceDown();
+        Do("click TakeSnapshot");
+        Assert.Equal("**Please try again.", Text("msg"));
+        ServiceUp();
 
         Do("click TakeDriverLicensePhoto", "click TakeCarPhoto", "click TakeInsurancePhoto");
         foreach (string folder in new[] { "DriverLicensePhoto", "DriverCarPhoto", "DriverInsurancePhoto" })
@@ -233,10 +245,15 @@ public class AccountTests : PlayerTest
         UpdateDriverInfos.IsEditable = 1;
         UpdateDriverInfos.DrverID = driver;
         UpdateDriverInfos.UserID = user;
-        Do("scene DriverSignup_1");
+        long trip = NewTrip(NewUser(NewEmail()));
+        Api("GetDriverPickTrip?TripID=" + trip + "&DriverUserID=" + user);
+        Api("GetUserSelectDriver?DriverID=" + driver + "&TripId=" + trip);
+        Do("gps 51.0459 -114.0291", "scene DriverSignup_1");
         Assert.Equal("Gus", Text("txtFname"));
-        Do("set txtPhone 4035550200", "click SignUp_Address", "set txtCity Banff", "click SignUp_DriverDetails");
+        Assert.Equal("", Text("txtPassword"));
+        Do("set txtPhone 4035550200", "set txtPassword pw77", "click SignUp_Address", "set txtCity Banff", "click SignUp_DriverDetails");
         Assert.Equal("DriverSignup_5", Scene);
+        Assert.Equal(Zoo, Api("GetTripViewDetails?TripID=" + trip)["CurrentLocation"].Value);
         Assert.Equal("1990-02-03", Text("txtDOB"));
         Do("set txtCarYear 2021", "click Create");
         Assert.Equal("DriverSignup_Picture", Scene);
@@ -253,8 +270,10 @@ public class AccountTests : PlayerTest
         DriverSignUp_2.UserID = user;
         Do("scene DriverSignUp_3", "click CreateDriver");
         Assert.Equal("**Some required fields are blenk.", Text("msg"));
-        Do("set txtCreditLimit 500", "set txtDateOfBirth 1985-06-07", "set txtCreditCardNumber 4111111111111111", "set txtCreditCardExpireDate 2029-08",
+        Do("set txtCreditLimit 500", "set txtDateOfBirth 1985-06-07", "set txtCreditCardNumber 4111111111111111",
             "set txtCreditCardSecurityCode 123", "set txtDriverLicense LIC-9", "click CreateDriver");
+        Assert.Equal("**Some required fields are blenk.", Text("msg"));
+        Do("set txtCreditCardExpireDate 2029-08", "click CreateDriver");
         Assert.Equal("DriverSignUp_4", Scene);
         Do("set txtLocation tower", "click OnLocationChange");
         Assert.Equal(Tower, Text("btnAuFr1Text"));

@@ -88,11 +88,15 @@ public abstract class PlayerTest
     /// <summary>A call to the delivery web service, as the screens outside this part make them.</summary>
     protected static JSONNode Api(string call) { return JSON.Parse(http.GetStringAsync(Url + "api/Account/" + call.Replace(" ", "%20")).Result); }
 
+    /// <summary>The delivery web service stops answering (a refused connection), until ServiceUp.</summary>
+    protected static void ServiceDown() { ServiceHelper.ServiceUrl = "http://127.0.0.1:9/api/Account/"; }
+    protected static void ServiceUp() { Player.Shell.UseServer(Url); }
+
     protected static string NewEmail() { return "u" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@mail.example"; }
 
     protected static long NewUser(string email, string first = "Ann", string password = "secret1")
     {
-        return Api("GetInserUpdateUser?mod=1&userName=" + email + "&password=" + password + "&firstName=" + first + "&lastName=Lee&phone=4035550123")["ID"].AsInt;
+        return Api("GetInserUpdateUser?mod=1&userName=" + Uri.EscapeDataString(email) + "&password=" + password + "&firstName=" + first + "&lastName=Lee&phone=4035550123")["ID"].AsInt;
     }
 
     protected static long NewDriver(long userID)

@@ -21,8 +21,8 @@ public class RuleTests : PlayerTest
         Assert.Equal(2, ParseHelper.ParseToKM(1250));
         Assert.Equal(1, ParseHelper.ParseToKM(1000));
         Assert.Equal(0, ParseHelper.ParseToKM("far"));
-        Assert.Equal(3000, ParseHelper.ParseToMeter(2.6));
-        Assert.Equal(0, ParseHelper.ParseToMeter("2.6"));
+        Assert.Equal(2600, ParseHelper.ParseToMeter(2.6));
+        Assert.Equal(2600, ParseHelper.ParseToMeter("2.6"));
         Assert.Equal(2.34m, ParseHelper.ParseToDecimal(2.345m));
         Assert.Equal(1.25, ParseHelper.ParseToDouble("1.249"));
         Assert.Equal(0, ParseHelper.ParseToDouble(null));
@@ -54,7 +54,7 @@ public class RuleTests : PlayerTest
     static readonly (string[] card, string message)[] BadCards = {
         (new[] { "", "4111111111111111", "123", "08", "2029" }, "**All data are required"),
         (new[] { "Ann Lee", "411111111111111", "123", "08", "2029" }, "**Invalid card number"),
-        (new[] { "Ann Lee", "4111111111111111", "1234", "08", "2029" }, "**Invalid security code."),
+        (new[] { "Ann Lee", "4111111111111111", "12", "08", "2029" }, "**Invalid security code."),
         (new[] { "Ann Lee", "4111111111111111", "123", "13", "2029" }, "**Invalid expiration date."),
         (new[] { "Ann Lee", "4111111111111111", "123", "8", "2029" }, "**Invalid expiration date."),
         (new[] { "Ann Lee", "4111111111111111", "123", "08", "29" }, "**Invalid expiration date."),

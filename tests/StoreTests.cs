@@ -12,7 +12,10 @@ public class StoreTests : PlayerTest
     {
         Do("scene User_StoreList");
         Assert.Equal(5, Rows("Panel").Count);
-        Do("frames 240");
+        User_StoreList list = (User_StoreList)Runtime.Scene;
+        list.Search();
+        list.Search();
+        Do("set txtSearch pharmacy", "frames 240");
         var rows = Rows("Panel").Select(r => r.GetComponent<ctl_StoreItem>()).ToList();
         Assert.Equal(12, rows.Count);
         Assert.Equal("Loading Completed", Text("txtLoading"));
@@ -70,6 +73,7 @@ public class StoreTests : PlayerTest
         Assert.False(Active("pnlAddtocart"));
 
         ShipToCityHall();
+        Do("set txtMoreComment Back door | ring twice");
         int shipping = Night ? 15 : 5;
         Assert.Equal("(GST inclusive total + Shipping)=(15+" + shipping + ") = $" + (15 + shipping), Text("txtPaymentDetails"));
         Assert.Equal(new[] { "2 X $4.99", "1 X $3.49" }, Rows("pnlCartItemScroll").Select(r => r.GetComponent<ctl_CartItem>().txtQty.text));
@@ -79,12 +83,13 @@ public class StoreTests : PlayerTest
         Assert.True(Active("PnlCheckoutPayment"));
         Assert.Equal("Total: $ " + (15 + shipping), Text("EstimatedFare"));
         var order = Api("GetUserTrip?UserID=" + user)[0];
-        Assert.Equal("Purchase and deliver from Bow River Grocers   Apples 1 kg X 2, Bread X 1", order["GoodDescription"].Value);
+        Assert.Equal("Purchase and deliver from Bow River Grocers   Back door   ring twiceApples 1 kg X 2, Bread X 1", order["GoodDescription"].Value);
         Assert.Equal("118 8 Ave SW T2P 1B3 Calgary AB Canada", order["StartPoint"].Value);
         Assert.Equal(CityHall, order["EndPoint"].Value);
 
         Do("set txtNameoncard Ann Lee", "set txtCardNumber 4111111111111111", "set txtSecuritycode 123", "set txtExpirationMM 08", "set txtExpirationYYYY 2029", "click Continue");
         Assert.Equal("The card was declined: payments are not taken here.", Text("msg"));
+        Assert.Equal("", PlayerPrefs.GetString("CardNumber") + PlayerPrefs.GetString("CVV"));
         Assert.Equal(0, order["Paid"].AsInt);
         Do("click CallStore");
         Assert.Equal("tel:4035550100", Runtime.OpenedUrls.Single());
@@ -97,13 +102,36 @@ public class StoreTests : PlayerTest
         OpenGrocer();
         Do("set txtSearch coffee", "click Search");
         Do("press Panel/0/btnGo", "click AddToCart");
-        ShipToCityHall();
+        Do("click Checkout", "set txtAddress " + CityHall, "click Next");
         Do("click Next_Cart", "click FirstTime");
         Assert.True(Active("pnlRegistration"));
-        Do("set txtFname Pat", "set txtLname Ng", "set txtUsername " + email, "set txtPasswordReg pw77", "set txtPasswordConfirm pw77", "set txtPhone 4035550555", "click UserRegistration");
+        Do("set txtFname Pat", "set txtLname Ng", "set txtUsername " + email, "set txtPasswordReg pw77", "set txtPasswordConfirm pw77", "set txtPhone 4035550555");
+        ServiceDown();
+        Do("click UserRegistration");
+        Assert.Equal("Please try again later.", Text("msgReg"));
+        Assert.False(Active("imgLoaderCoverOverAll"));
+        ServiceUp();
+        Do("click UserRegistration");
         Assert.True(Active("PnlCheckoutPayment"));
         long user = Api("GetLogin?username=" + email + "&password=pw77")["ID"].AsInt;
         Assert.Equal(user, ServiceHelper.CurrentUserID);
-        Assert.Contains("Coffee X 1", Api("GetUserTrip?UserID=" + user)[0]["GoodDescription"].Value);
+        var order = Api("GetUserTrip?UserID=" + user)[0];
+        Assert.Contains("Coffee X 1", order["GoodDescription"].Value);
+        Assert.Equal(CityHall, order["EndPoint"].Value);
+    }
+
+    [Fact]
+    public void AnOrderRetriedAfterNoReplySendsEachItemOnce()
+    {
+        ServiceHelper.CurrentUserID = NewUser(NewEmail());
+        OpenGrocer();
+        Do("press Panel/0/btnGo", "click AddToCart");
+        ShipToCityHall();
+        ServiceDown();
+        Do("click Next_Cart");
+        Assert.False(Active("PnlCheckoutPayment"));
+        ServiceUp();
+        ((User_StoreProductList)Runtime.Scene).SaveOrder();
+        Assert.Equal("1,Apples 1 kg,4.99,0,1", ServiceHelper.OrderChild);
     }
 }

@@ -100,7 +100,12 @@ public class TripRequestTests : PlayerTest
     [Fact]
     public void AMultiStopTripSumsItsLegsAndJoinsItsStops()
     {
+        ServiceDown();
         Do("scene FirstScene", "set txtFrom " + Tower, "set txtTo " + CityHall, "click AddMoreDestination", "set txtTo " + Zoo, "click AddMoreDestination", "click PostRequest");
+        Assert.Equal("Please try again later.", Text("msg"));
+        Assert.False(Field<Image>("imgLoader").enabled);
+        ServiceUp();
+        Do("click PostRequest");
         Assert.Equal("User_NearBy_Drivers", Scene);
         Assert.Equal(CityHall + "|" + Zoo, FirstScene.EndPoint);
         Assert.Equal(1 + 3, FirstScene.distance);
@@ -138,11 +143,11 @@ public class TripRequestTests : PlayerTest
         Assert.Equal("SecondScene", Scene);
 
         ServiceHelper.CurrentUserID = user;
-        Do("click CloseDescription", "set txtDescription A lamp", "click PostRequest");
+        Do("click CloseDescription", "set txtDescription A lamp & shade", "click PostRequest");
         Assert.Equal("User_Upload_PackagePhoto", Scene);
         var sent = Api("GetUserTrip?UserID=" + user)[0];
         Assert.Equal(trip, sent["TripID"].AsInt);
-        Assert.Equal("(Need suv) for A lamp", sent["GoodDescription"].Value);
+        Assert.Equal("(Need suv) for A lamp & shade", sent["GoodDescription"].Value);
         Assert.Equal((3 * 1.2m * 0.65m + 3) * (Night ? 3 : 1), decimal.Parse(sent["EstimatedFare"].Value));
         Assert.Equal(0, FirstScene.TripID);
         ServiceHelper.CurrentUserID = 0;

@@ -20,11 +20,10 @@ public class TripTests : PlayerTest
     }
 
     /// <summary>The user picks the trip in a list outside this part, then opens the select screen.</summary>
-    void ChooseTrip(long user, long trip, int paid = 0)
+    void ChooseTrip(long user, long trip)
     {
         ServiceHelper.CurrentUserID = user;
         User_MyTrip.SelectedTripId = trip;
-        User_MyTrip.Paid = paid;
         Do("scene User_Trip_selectorCancel");
     }
 
@@ -34,6 +33,8 @@ public class TripTests : PlayerTest
     public void AUsersNotificationHandsItsTripToTheSelectScreen()
     {
         var t = TripWithDriver("Hal", false, "18.5");
+        DeliveryServer.Billing.Approves = true;
+        Api("GetAuthorizeddotnetExpress?TripID=" + t.trip);
         ServiceHelper.CurrentUserID = t.user;
         Do("scene NotificationList");
         Assert.Equal("1", Text("txtNoteCount"));
@@ -45,6 +46,7 @@ public class TripTests : PlayerTest
         Assert.Equal(t.user, User_Trip_selectCancel.UserId);
         Assert.Equal("18.5", User_Trip_selectCancel.Fare);
         Assert.Equal(3, User_Trip_selectCancel.TripStatusID);
+        Assert.Equal(1, User_Trip_selectCancel.Paid);
     }
 
     [Fact]
@@ -79,6 +81,8 @@ public class TripTests : PlayerTest
         Assert.Equal(4, Api("GetDriverDetalisByDriverID?DriverID=" + t.driver)["Rating"].AsInt);
         Do("frames 100");
         Assert.Equal("User_MyTrip", Scene);
+        Do("scene RateDriver", "click Rate");
+        Assert.Equal("Please select a rate.", Text("msg"));
     }
 
     [Fact]
@@ -95,7 +99,7 @@ public class TripTests : PlayerTest
         Assert.Equal("12.5", Text("txtEstimatedFare"));
         Assert.Equal("Driver selected", Text("txtStatus"));
         Assert.Equal("Jo Lee", Text("txtDriver"));
-        Assert.Equal("3 Mins", Text("txtDurationToDestination"));
+        Assert.Equal("4 MINS", Text("txtDurationToDestination"));
         Assert.Equal(638, SpriteOf(Field<Image>("ImgMap")).texture.width);
         Assert.Equal(40, SpriteOf(Field<Image>("imgDriver")).texture.width);
         Assert.False(Field<Text>("loader").enabled);
@@ -124,10 +128,6 @@ public class TripTests : PlayerTest
     public void PaymentOptionOpensThePaymentPageForAnUnpaidTripOnly()
     {
         var t = TripWithDriver("Kay", true);
-        ChooseTrip(t.user, t.trip, paid: 1);
-        Do("scene PaymentOption", "click Paypal");
-        Assert.Empty(Runtime.OpenedUrls);
-        Assert.Equal("PaymentOption", Scene);
         ChooseTrip(t.user, t.trip);
         Do("scene PaymentOption", "click Paypal");
         Assert.Equal(Url + "paypal/index?tripid=" + t.trip, Runtime.OpenedUrls.Single());
@@ -136,10 +136,16 @@ public class TripTests : PlayerTest
         Assert.Equal("Paypal_Express_CheckOut", Scene);
         Do("scene PaymentOption", "click Back");
         Assert.Equal("User_Trip_selectorCancel", Scene);
+        DeliveryServer.Billing.Approves = true;
+        Api("GetAuthorizeddotnetExpress?TripID=" + t.trip);
+        ChooseTrip(t.user, t.trip);
+        Do("scene PaymentOption", "click Paypal");
+        Assert.Single(Runtime.OpenedUrls);
+        Assert.Equal("PaymentOption", Scene);
     }
 
     [Fact]
-    public void ExpressCheckoutKeepsTheCardAndShowsTheDecline()
+    public void ExpressCheckoutKeepsTheNameButNotTheCardNumberAndShowsTheDecline()
     {
         var t = TripWithDriver("Lee", true, "20");
         ChooseTrip(t.user, t.trip);
@@ -148,13 +154,14 @@ public class TripTests : PlayerTest
         Assert.Equal("Total: $ 20", Text("Fare"));
         Do("set txtNameoncard Ann Lee", "set txtCardNumber 4111111111111111", "set txtSecuritycode 123", "set txtExpirationMM 08", "set txtExpirationYYYY 2029", "click Continue");
         Assert.Equal("The card was declined: payments are not taken here.", Text("msg"));
-        Assert.Equal("4111111111111111", PlayerPrefs.GetString("CardNumber"));
+        Assert.Equal("Ann Lee", PlayerPrefs.GetString("NameOnCard"));
+        Assert.Equal("", PlayerPrefs.GetString("CardNumber") + PlayerPrefs.GetString("CVV"));
         Assert.Equal(0, Api("GetTripDetailsByTripID?TripID=" + t.trip)["Paid"].AsInt);
         Do("click Back", "scene Paypal_Express_CheckOut");
         Assert.Equal("2029", Text("txtExpirationYYYY"));
 
         DeliveryServer.Billing.Approves = true;
-        Do("click Continue");
+        Do("set txtCardNumber 4111111111111111", "set txtSecuritycode 123", "click Continue");
         Assert.Equal("User_MyTrip", Scene);
         Assert.Equal(1, Api("GetTripDetailsByTripID?TripID=" + t.trip)["Paid"].AsInt);
     }
@@ -248,7 +255,7 @@ public class TripTests : PlayerTest
         Assert.Equal("PaidCheck", rows[0].GetComponent<ctl_UserTripItem>().imgPaid.sprite.name);
         Assert.Equal("UnPaidCircle", rows[1].GetComponent<ctl_UserTripItem>().imgPaid.sprite.name);
         string first = rows[0].GetComponent<ctl_UserTripItem>().txtItemContent.text;
-        Assert.Equal("$30A box\nWaiting for You To Confirm\nFrom: " + Tower + "\nTo: " + CityHall + "\n" + Zoo, first);
+        Assert.Equal("$30 A box\nWaiting for You To Confirm\nFrom: " + Tower + "\nTo: " + CityHall + "\n" + Zoo, first);
         Do("press Panel/0/btnGo");
         Assert.Equal("User_Trip_selectorCancel", Scene);
         Assert.Equal(multi, User_MyTrip.SelectedTripId);

@@ -142,7 +142,8 @@ public class DriverSignUp : MonoBehaviour {
 
                 txtUsername.enabled = false;
 
-                string driverpassword = N["Password"].Value;
+                // The stored password is not shown or kept: the driver types it again to edit.
+                string driverpassword = string.Empty;
                 txtPassword.text = driverpassword;
                 passwprd = driverpassword;
 
@@ -163,7 +164,7 @@ public class DriverSignUp : MonoBehaviour {
                     Country = (N["Country"].Value == "null") ? string.Empty : N["Country"].Value,
                     PostalCode = (N["PostalCode"].Value == "null") ? string.Empty : N["PostalCode"].Value,
                     DriverStatusID = N["DriverStatusID"].AsInt,
-                    DateOfBirth = (N["DateOfBirth"].Value == "null") ? string.Empty : N["DateOfBirth"].Value.Substring(0, 10),
+                    DateOfBirth = (N["DateOfBirth"].Value.Length < 10) ? string.Empty : N["DateOfBirth"].Value.Substring(0, 10),
                     DriverLicense = (N["DriverLicense"].Value == "null") ? string.Empty : N["DriverLicense"].Value,
                     CarYear = (N["CarYear"].Value == "null") ? string.Empty : N["CarYear"].Value,
                     CarType = (N["CarType"].Value == "null") ? string.Empty : N["CarType"].Value

@@ -50,7 +50,7 @@ public class DriverSignUp_3 : MonoBehaviour {
 		CreditCardSecurityCode = txtCreditCardSecurityCode.text;
 		DriverLicense = txtDriverLicense.text;
 
-		if (CreditLimit.Length>0 && CreditCardSecurityCode.Length > 0 && CreditCardNumber.Length > 0 && CreditCardExpireDate.Length > 0 && DriverLicense.Length > 0) {
+		if (CreditLimit.Length>0 && CreditCardSecurityCode.Length > 0 && CreditCardNumber.Length > 0 && txtCreditCardExpireDate.text.Length > 0 && DriverLicense.Length > 0) {
 			Application.LoadLevel ("DriverSignUp_4");
 		} 
 		else 

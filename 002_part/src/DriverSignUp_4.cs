@@ -67,28 +67,36 @@ public class DriverSignUp_4 : MonoBehaviour {
 	public void CreateDriver()
 	{
 		msg.text = string.Empty;
-		StartCoroutine(ServiceHelper.GetInsertUpdateDriver(1, 0, UserID, DriverStatus.value,
-			System.Convert.ToInt32(DriverSignUp_3.CreditLimit), System.Convert.ToDateTime(DriverSignUp_3.DateOfBirth),
-			DriverSignUp_3.CreditCardNumber, System.Convert.ToDateTime(DriverSignUp_3.CreditCardExpireDate),
-			System.Convert.ToInt32(DriverSignUp_3.CreditCardSecurityCode), DriverSignUp_3.DriverLicense, false,
-			txtLocation.text, System.DateTime.Now, string.Empty, string.Empty, string.Empty, (string www) =>
-			{
-				Debug.Log(www.ToString());
-				JSONNode N = JSON.Parse(www.ToString());
-				if (N != null)
+		try
+		{
+			StartCoroutine(ServiceHelper.GetInsertUpdateDriver(1, 0, UserID, DriverStatus.value,
+				System.Convert.ToInt32(DriverSignUp_3.CreditLimit), System.Convert.ToDateTime(DriverSignUp_3.DateOfBirth),
+				DriverSignUp_3.CreditCardNumber, System.Convert.ToDateTime(DriverSignUp_3.CreditCardExpireDate),
+				System.Convert.ToInt32(DriverSignUp_3.CreditCardSecurityCode), DriverSignUp_3.DriverLicense, false,
+				txtLocation.text, System.DateTime.Now, string.Empty, string.Empty, string.Empty, (string www) =>
 				{
-					if (N["success"].AsInt == 1)
+					Debug.Log(www.ToString());
+					JSONNode N = JSON.Parse(www.ToString());
+					if (N != null)
 					{
-						DrverID = N["ID"].AsInt;
-						DriverCurrentLocation = txtLocation.text;
-						Application.LoadLevel("DriverViewTripList");
+						if (N["success"].AsInt == 1)
+						{
+							DrverID = N["ID"].AsInt;
+							DriverCurrentLocation = txtLocation.text;
+							Application.LoadLevel("DriverViewTripList");
+						}
+						else
+						{
+							msg.text = "Driver creation failed.";
+						}
 					}
-					else
-					{
-						msg.text = "Driver creation failed.";
-					}
-				}
-			}));
+				}));
+		}
+		catch (System.FormatException)
+		{
+			// A step-3 value (a date, the limit or the security code) that does not parse.
+			msg.text = "Driver creation failed.";
+		}
 	}
 
 	private void ClearAllAutoCompleteText()

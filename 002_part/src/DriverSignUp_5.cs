@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using SimpleJSON;
+using System.Globalization;
 
 using System.Xml.XPath;
 
@@ -27,6 +28,8 @@ public class DriverSignUp_5 : MonoBehaviour
         Debug.Log("UserID : " + UserID);
 
         IsEditable = UpdateDriverInfos.IsEditable;
+        // The location is reported for the driver being edited; a new driver has no ID until Create.
+        DrverID = IsEditable > 0 ? UpdateDriverInfos.DrverID : 0;
 
         // Prefill from saved details only when editing and all three fields are still empty, so
         // text already typed is never overwritten.
@@ -78,10 +81,15 @@ public class DriverSignUp_5 : MonoBehaviour
             txtCarYear.text.Length > 0)
         {
 
-            // Convert.ToDateTime throws FormatException on text it cannot parse, before any
-            // request starts.
+            // A birth date that does not parse is refused before any request starts.
+            DateTime dateOfBirth;
+            if (!DateTime.TryParse(txtDOB.text, out dateOfBirth))
+            {
+                msg.text = "** Invalid birth date.";
+                return;
+            }
             StartCoroutine(ServiceHelper.GetInsertUpdateDriver(newAdded, DrverID, UserID,
-                driverTypeId, 0, System.Convert.ToDateTime(txtDOB.text), string.Empty, null, 0,
+                driverTypeId, 0, dateOfBirth, string.Empty, null, 0,
                 txtDriverLicense.text, false, string.Empty, DateTime.Now,
                 System.Convert.ToString(ddlCartype.captionText.text),
                 txtCarYear.text.Trim(), string.Empty, (string ZZZ) =>
@@ -134,7 +142,7 @@ public class DriverSignUp_5 : MonoBehaviour
             else
             {
                 // Any status except Failed, including a still-initializing service, starts polling
-                // every 3 seconds from now.
+                // every 3 seconds from now; a poll reports only once the service runs.
                 gpsInit = true;
                 InvokeRepeating("RetrieveGPSData", 0f, 3f);
             }
@@ -150,21 +158,22 @@ public class DriverSignUp_5 : MonoBehaviour
     public int LocationUpdated;
     private void RetrieveGPSData()
     {
+        if (Input.location.status != LocationServiceStatus.Running) return;
         currentGPSPosition = Input.location.lastData;
 
-        string Address = GoogleMapHelper.GetLocationByLatLong(Convert.ToString(currentGPSPosition.latitude), Convert.ToString(currentGPSPosition.longitude));
+        string Address = GoogleMapHelper.GetLocationByLatLong(Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture), Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture));
         Debug.Log(Address);
         // Once one report succeeds, LocationUpdated stays 1 and later polls only geocode and log;
-        // a null address skips the report.
-        if (Address != null && LocationUpdated <= 0)
+        // a null address, or no driver yet, skips the report.
+        if (Address != null && LocationUpdated <= 0 && DrverID > 0)
         {
             StartCoroutine(ServiceHelper.UpdateDriverCurrentLocation(DrverID, Address,
-                Convert.ToString(currentGPSPosition.latitude), Convert.ToString(currentGPSPosition.longitude), (string www) =>
+                Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture), Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture), (string www) =>
                 {
                     Debug.Log(www.ToString());
                     var mySQL = JSON.Parse(www.ToString());
-                    // mySQL is not null-checked here, unlike in Create.
-                    int successCount = mySQL["success"].AsInt;
+                    // A reply that is not JSON counts as no success.
+                    int successCount = mySQL == null ? 0 : mySQL["success"].AsInt;
                     if (successCount > 0)
                     {
                         LocationUpdated = 1;

@@ -43,8 +43,9 @@ public class DriverSignup_Picture : MonoBehaviour
         WebCamDevice[] devices = WebCamTexture.devices;
 
         Debug.Log("No of Devices:" + devices.Length);
-        // Throws IndexOutOfRangeException when the device reports no camera.
-        deviceName = devices[0].name;
+        // With no camera the name stays empty; the camera then never plays, and each tap asks to
+        // try again.
+        deviceName = devices.Length > 0 ? devices[0].name : string.Empty;
         // Requested 500x500 at 12 fps; the camera may deliver another size, so snapshots use
         // wct.width and wct.height.
         wct = new WebCamTexture(deviceName, 500, 500, 12);
@@ -86,23 +87,23 @@ public class DriverSignup_Picture : MonoBehaviour
 
             byte[] imageBytes;
             imageBytes = snap.EncodeToPNG();
+            Destroy(snap);
             Debug.Log("bytes Length:" + imageBytes.Length);
 
-            // The upload result is parsed but not acted on; the message below is set at once,
-            // before the upload finishes.
+            // The message follows the upload's result, once it comes back.
             StartCoroutine(ServiceHelper.UploadDriverImage(DriverID, imageBytes, "driver", (string www) =>
             {
                 Debug.Log(www.ToString());
 
                 var mySQL = JSON.Parse(www.ToString());
+                int successCount = 0;
                 if (mySQL != null)
                 {
-                    int successCount = mySQL["success"].AsInt;
+                    successCount = mySQL["success"].AsInt;
                 }
+                msg.text = successCount == 1 ? "**Photo taken successfully" : "**Please try again.";
 
             }));
-
-            msg.text = "**Photo taken successfully";
         }
         else
         {
@@ -139,6 +140,7 @@ public class DriverSignup_Picture : MonoBehaviour
             // File named by DriverID, so a new capture for the same driver overwrites the earlier
             // one.
             File.WriteAllBytes(m_StrDirectory + "/" + DriverID.ToString() + ".png", snap.EncodeToPNG());
+            Destroy(snap);
 
             // Counted per capture but not read in this class.
             _CaptureCounter++;
@@ -179,6 +181,7 @@ public class DriverSignup_Picture : MonoBehaviour
             // Same layout as the licence photo: Documents/DriverCarPhoto/<DriverID>.png,
             // overwritten on retake.
             File.WriteAllBytes(m_StrDirectory + "/" + DriverID.ToString() + ".png", snap.EncodeToPNG());
+            Destroy(snap);
 
             _CaptureCounter++;
 
@@ -218,6 +221,7 @@ public class DriverSignup_Picture : MonoBehaviour
 
             // Same layout: Documents/DriverInsurancePhoto/<DriverID>.png, overwritten on retake.
             File.WriteAllBytes(m_StrDirectory + "/" + DriverID.ToString() + ".png", snap.EncodeToPNG());
+            Destroy(snap);
 
             _CaptureCounter++;
 
@@ -234,6 +238,7 @@ public class DriverSignup_Picture : MonoBehaviour
     public void Next()
     {
         // Does not check that any photo was taken.
+        wct.Stop();
         Application.LoadLevel("DriverViewTripList");
     }
 }

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using Endgame;
 using System;
+using System.Globalization;
 using SimpleJSON;
 public class FirstScene : MonoBehaviour
 {
@@ -169,9 +170,10 @@ public Text btnAuTo3Text;
                 maxWait--;
             }
 
-            // On failure, or when GPS is disabled, the default coordinate strings above are the
-            // ones written to PlayerPrefs below.
-            if (Input.location.status == LocationServiceStatus.Failed)
+            // On failure, while the service is still initializing (no fix yet), or when GPS is
+            // disabled, the default coordinate strings above are the ones written to PlayerPrefs
+            // below.
+            if (Input.location.status != LocationServiceStatus.Running)
             {
             }
             else
@@ -180,8 +182,8 @@ public Text btnAuTo3Text;
                 gpsInit = true;
                 currentGPSPosition = Input.location.lastData;
                 string ret = "::" + currentGPSPosition.latitude +"//"+ currentGPSPosition.longitude;
-                latstring = Convert.ToString(currentGPSPosition.latitude);
-                lonstring = Convert.ToString(currentGPSPosition.longitude);
+                latstring = Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture);
+                lonstring = Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture);
                 PlayerPrefs.SetString("CurrentLocationLat", latstring);
                 PlayerPrefs.SetString("CurrentLocationLon", lonstring);
             }
@@ -431,6 +433,7 @@ public Text btnAuTo3Text;
         // box is empty. The stops are then joined into endPoint with "|", for example "B|C".
         if (arrDestinations.Count > 0 && txtTo.text.Trim().Length <= 0)
         {
+            distance = 0;
             string delim = string.Empty;
             string startLoc = startPoint;
             foreach (string Dest in arrDestinations)
@@ -456,7 +459,7 @@ public Text btnAuTo3Text;
             {
                 Debug.Log(www.ToString());
                 var N = JSON.Parse(www.ToString());
-                int success_ = N["success"].AsInt;
+                int success_ = N == null ? 0 : N["success"].AsInt;
                 if (success_ == 1)
                 {
                     TripID = N["TripID"].AsInt;
@@ -464,10 +467,10 @@ public Text btnAuTo3Text;
                     StartPoint = N["StartPoint"].Value;
                     EndPoint = N["EndPoint"].Value;
                     Message = N["Message"].Value;
+                    discountrate = 0;
                     try
                     {
-                        // Any parse failure of discountrate is swallowed, and the previous static
-                        // value is kept.
+                        // A discountrate that fails to parse is swallowed and leaves no discount.
                         if (N["discountrate"].Value != null)
                         {
                             discountrate = Convert.ToDouble(N["discountrate"].Value);
@@ -483,6 +486,13 @@ public Text btnAuTo3Text;
                         PlayerPrefs.SetString("LastScene", "FirstScene");
                         Application.LoadLevel("User_NearBy_Drivers");
                     
+                }
+                else
+                {
+                    msg.text = N == null ? "Please try again later." : N["Message"].Value;
+                    imgLoader.enabled = false;
+                    imgLoaderBackground.enabled = false;
+                    ShowLoading = false;
                 }
             }));
         }
@@ -565,7 +575,7 @@ public Text btnAuTo3Text;
             ListViewTo.SuspendLayout();
             foreach (string Loc in found)
             {
-                AddListViewItem(Loc);
+                ListViewTo.Items.Add(Loc);
                 allitem = allitem + "|" + Loc;
             }
             Debug.Log(allitem);
@@ -703,7 +713,7 @@ public Text btnAuTo3Text;
                 maxWait--;
             }
 
-            if (Input.location.status == LocationServiceStatus.Failed)
+            if (Input.location.status != LocationServiceStatus.Running)
             {
             }
             else
@@ -732,7 +742,7 @@ public Text btnAuTo3Text;
                 maxWait--;
             }
 
-            if (Input.location.status == LocationServiceStatus.Failed)
+            if (Input.location.status != LocationServiceStatus.Running)
             {
             }
             else
@@ -761,7 +771,7 @@ public Text btnAuTo3Text;
             
 			// Converts the last GPS fix into an address through a reverse lookup, and the result
 			// is written into the address field.
-			roadname = GoogleMapHelper.GetLocationByLatLong(Convert.ToString(currentGPSPosition.latitude), Convert.ToString(currentGPSPosition.longitude));
+			roadname = GoogleMapHelper.GetLocationByLatLong(Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture), Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture));
             Debug.Log(roadname);
             return roadname;
 
@@ -803,7 +813,7 @@ public Text btnAuTo3Text;
                 maxWait--;
             }
 
-            if (Input.location.status == LocationServiceStatus.Failed)
+            if (Input.location.status != LocationServiceStatus.Running)
             {
             }
             else
@@ -812,9 +822,9 @@ public Text btnAuTo3Text;
                 gpsInit = true;
                 Input.location.Start(0.5f);
                 currentGPSPosition = Input.location.lastData;
-                // The coordinates are formatted as "lat,lon" using the current culture's number
-                // format.
-                LatLng = currentGPSPosition.latitude + "," + currentGPSPosition.longitude;
+                // The coordinates are formatted as "lat,lon" with a "." decimal point, whatever the
+                // device's culture.
+                LatLng = currentGPSPosition.latitude.ToString(CultureInfo.InvariantCulture) + "," + currentGPSPosition.longitude.ToString(CultureInfo.InvariantCulture);
             }
             
         }

@@ -186,7 +186,7 @@ public class GoogleMapHelper : MonoBehaviour {
         }
         catch (Exception ex)
         {
-
+            Debug.Log("Google Key Exception: " + ex.Message);
         }
 
 

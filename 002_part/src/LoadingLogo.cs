@@ -1,6 +1,7 @@
 using UnityEngine;
 using SimpleJSON;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// Splash screen that fades in the logo and vehicle images frame by frame, starts location
@@ -245,12 +246,14 @@ public class LoadingLogo : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Saves the last known position to PlayerPrefs as text so other scenes can read it.
+    /// Saves the last known position to PlayerPrefs as text so other scenes can read it; while the
+    /// service is still initializing there is no fix yet, and the stored position stays.
     /// </summary>
     void RetrieveGPSData()
     {
         try
         {
+            if (Input.location.status != LocationServiceStatus.Running) return;
             currentGPSPosition = Input.location.lastData;
 
 
@@ -258,8 +261,8 @@ public class LoadingLogo : MonoBehaviour {
 
 
 
-            PlayerPrefs.SetString("CurrentLocationLat", currentGPSPosition.latitude.ToString());
-            PlayerPrefs.SetString("CurrentLocationLon", currentGPSPosition.longitude.ToString());
+            PlayerPrefs.SetString("CurrentLocationLat", currentGPSPosition.latitude.ToString(CultureInfo.InvariantCulture));
+            PlayerPrefs.SetString("CurrentLocationLon", currentGPSPosition.longitude.ToString(CultureInfo.InvariantCulture));
         }
         catch (System.Exception)
         {

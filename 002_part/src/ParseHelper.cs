@@ -51,9 +51,8 @@ public class ParseHelper : MonoBehaviour {
 	public static double ParseToMeter(System.Object KM){
 		try{
 			if (KM != null) {
-				// KM goes through an int first. For example, 2.6 as a double becomes 3 and then
-				// 3000, while the string "2.6" fails and gives 0.
-				return ParseToDouble ((ParseToInt32 (KM) * 1000), 2);
+				// A fraction is kept, so 2.6 as a double or as the string "2.6" gives 2600.
+				return ParseToDouble ((System.Convert.ToDouble (KM) * 1000), 2);
 			}
 
 			return 0;

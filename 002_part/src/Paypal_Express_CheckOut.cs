@@ -58,11 +58,12 @@ public class Paypal_Express_CheckOut : MonoBehaviour
         {
             if (ValidateEntry())
             {         
-                PlayerPrefs.SetString("CardNumber", txtCardNumber.text.Trim());
+                // The card number and security code are not kept.
+                PlayerPrefs.DeleteKey("CardNumber");
                 PlayerPrefs.SetString("NameOnCard",txtNameoncard.text.Trim());
                 PlayerPrefs.SetString("ExpiryDateMM", txtExpirationMM.text.Trim());
                 PlayerPrefs.SetString("ExpiryDateYYYY",txtExpirationYYYY.text.Trim());
-                PlayerPrefs.SetString("CVV", txtSecuritycode.text.Trim());
+                PlayerPrefs.DeleteKey("CVV");
 
                 string Expirydate =txtExpirationMM.text.Trim()+txtExpirationYYYY.text.Trim();
 				StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(User_Trip_selectCancel.TripId, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (string ZZZ) =>
@@ -87,6 +88,12 @@ public class Paypal_Express_CheckOut : MonoBehaviour
 							imgLoaderPanel.enabled = false;
 						}
 					}
+					else
+					{
+						msg.text = "Please try again later.";
+						imgLoader.enabled = false;
+						imgLoaderPanel.enabled = false;
+					}
 				}));
             }
             else
@@ -110,7 +117,7 @@ public class Paypal_Express_CheckOut : MonoBehaviour
             {
                 if (txtCardNumber.text.Trim().Length == 16)
                 {
-                    if (txtSecuritycode.text.Trim().Length < 4)
+                    if (txtSecuritycode.text.Trim().Length == 3 || txtSecuritycode.text.Trim().Length == 4)
                     {
                         if (txtExpirationMM.text.Trim().Length == 2 && txtExpirationYYYY.text.Trim().Length == 4)
                         {
@@ -145,7 +152,10 @@ public class Paypal_Express_CheckOut : MonoBehaviour
                 msg.text = "**All data are required";
             }
         }
-        catch { }
+        catch
+        {
+            msg.text = "**Invalid expiration date.";
+        }
 
         return result;
     }

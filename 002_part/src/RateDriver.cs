@@ -27,6 +27,7 @@ public class RateDriver : MonoBehaviour
 		TripID = User_ViewTripDetails.TripID;
 		DriverID = User_ViewTripDetails.DriverID;
 		UserID = User_ViewTripDetails.UserID;
+		SelectedRate = 0;
 
 
         colorblock.normalColor = new Color(0.05f, 0.65f, 0.95f,1);

@@ -4,6 +4,7 @@ using System;
 using System.Text;
 using UnityEngine.UI;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class ServiceHelper : MonoBehaviour
 {
@@ -65,6 +66,12 @@ public class ServiceHelper : MonoBehaviour
     }
 
     #region Webservice
+    /// <summary>Text made safe to stand as one value in a URL query.</summary>
+    static string Encode(string value)
+    {
+        return Uri.EscapeDataString(value ?? string.Empty);
+    }
+
     public static IEnumerator getCases(int uID, string to, Action<string> complete)
     {
         WWWForm form = new WWWForm();
@@ -77,7 +84,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator CreateTrip(int? mode, long? tripID, long? userID, long? driverID, int? tripStatusID, double? distance, string recipientName, string recipientAddress, string recipientPhone, string recipientEmail, string goodDescription, int? goodValue, string goodSize, string goodWeight, string startPoint, string endPoint, DateTime? createdDate, decimal? estimatedFare, string Cartype, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetCreateTrip?mode=" + mode + "&tripID=" + tripID + "&userID=" + userID + "&driverID=" + driverID + "&tripStatusID=" + tripStatusID + "&distance=" + distance + "&recipientName=" + recipientName + "&recipientAddress=" + recipientAddress + "&recipientPhone=" + recipientPhone + "&recipientEmail=" + recipientEmail + "&goodDescription=" + goodDescription + "&goodValue=" + goodValue + "&goodSize=" + goodSize + "&goodWeight=" + goodWeight + "&startPoint=" + startPoint + "&endPoint=" + endPoint + "&createdDate=" + createdDate + "&estimatedFare=" + estimatedFare + "&Cartype=" + Cartype + "";
+        string PostURL = ServiceUrl + "GetCreateTrip?mode=" + mode + "&tripID=" + tripID + "&userID=" + userID + "&driverID=" + driverID + "&tripStatusID=" + tripStatusID + "&distance=" + Convert.ToString(distance, CultureInfo.InvariantCulture) + "&recipientName=" + Encode(recipientName) + "&recipientAddress=" + Encode(recipientAddress) + "&recipientPhone=" + Encode(recipientPhone) + "&recipientEmail=" + Encode(recipientEmail) + "&goodDescription=" + Encode(goodDescription) + "&goodValue=" + goodValue + "&goodSize=" + Encode(goodSize) + "&goodWeight=" + Encode(goodWeight) + "&startPoint=" + Encode(startPoint) + "&endPoint=" + Encode(endPoint) + "&createdDate=" + createdDate + "&estimatedFare=" + Convert.ToString(estimatedFare, CultureInfo.InvariantCulture) + "&Cartype=" + Encode(Cartype) + "";
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -86,9 +93,11 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator Login(string Username, string Password, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetLogin?username=" + Username + "&password=" + Password + "" + string.Empty;
-        PostURL = PostURL.Replace(" ", "%20");
-        WWW www = new WWW(PostURL);
+        string PostURL = ServiceUrl + "GetLogin";
+        WWWForm form = new WWWForm();
+        form.AddField("username", Username);
+        form.AddField("password", Password);
+        WWW www = new WWW(PostURL, form);
         yield return www;
         complete(www.text);
     }
@@ -235,7 +244,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator GetCheckUserNameAvailability(string username , Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetCheckUserNameAvailability?username=" + username + "";
+        string PostURL = ServiceUrl + "GetCheckUserNameAvailability?username=" + Encode(username) + "";
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -245,17 +254,46 @@ public class ServiceHelper : MonoBehaviour
 
     public static IEnumerator GetInserUpdateUser(int mod, long userID, string userName, string password, string firstName, string lastName, string phone, string address, string city, string provinceState, string country, string postalCode, DateTime createdDate, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetInserUpdateUser?mod=" + mod + "&userID=" + userID + "&userName=" + userName + "&password=" + password + "&firstName=" + firstName + "&lastName=" + lastName + "&phone=" + phone + "&address=" + address + "&city=" + city + "&provinceState=" + provinceState + "&country=" + country + "&postalCode=" + postalCode + "&createdDate=" + createdDate + "";
-        PostURL = PostURL.Replace(" ", "%20");
-        WWW www = new WWW(PostURL);
+        string PostURL = ServiceUrl + "GetInserUpdateUser";
+        WWWForm form = new WWWForm();
+        form.AddField("mod", mod);
+        form.AddField("userID", userID.ToString());
+        form.AddField("userName", userName);
+        form.AddField("password", password);
+        form.AddField("firstName", firstName);
+        form.AddField("lastName", lastName);
+        form.AddField("phone", phone);
+        form.AddField("address", address);
+        form.AddField("city", city);
+        form.AddField("provinceState", provinceState);
+        form.AddField("country", country);
+        form.AddField("postalCode", postalCode);
+        form.AddField("createdDate", createdDate.ToString());
+        WWW www = new WWW(PostURL, form);
         yield return www;
         complete(www.text);
     }
     public static IEnumerator GetInsertUpdateDriver(int mod, long driverID, long userID, long driverStatusID, int creditLimit, DateTime dateOfBirth, string creditCardNumber, DateTime? creditCardExpireDate, int creditCardSecurityCode, string driverLicense, bool backGroundCheckPassed, string currentLocation, DateTime createdDate, string carType, string carYear, string insurance, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetInsertUpdateDriver?mod=" + mod + "&driverID=" + driverID + "&userID=" + userID + "&driverStatusID=" + driverStatusID + "&creditLimit=" + creditLimit + "&dateOfBirth=" + dateOfBirth + "&creditCardNumber=" + creditCardNumber + "&creditCardExpireDate=" + creditCardExpireDate + "&creditCardSecurityCode=" + creditCardSecurityCode + "&driverLicense=" + driverLicense + "&backGroundCheckPassed=" + backGroundCheckPassed + "&currentLocation=" + currentLocation + "&createdDate=" + createdDate + "&carType=" + carType + "&carYear=" + carYear + "&insurance=" + insurance + "";
-        PostURL = PostURL.Replace(" ", "%20");
-        WWW www = new WWW(PostURL);
+        string PostURL = ServiceUrl + "GetInsertUpdateDriver";
+        WWWForm form = new WWWForm();
+        form.AddField("mod", mod);
+        form.AddField("driverID", driverID.ToString());
+        form.AddField("userID", userID.ToString());
+        form.AddField("driverStatusID", driverStatusID.ToString());
+        form.AddField("creditLimit", creditLimit);
+        form.AddField("dateOfBirth", dateOfBirth.ToString());
+        form.AddField("creditCardNumber", creditCardNumber);
+        form.AddField("creditCardExpireDate", Convert.ToString(creditCardExpireDate));
+        form.AddField("creditCardSecurityCode", creditCardSecurityCode);
+        form.AddField("driverLicense", driverLicense);
+        form.AddField("backGroundCheckPassed", backGroundCheckPassed.ToString());
+        form.AddField("currentLocation", currentLocation);
+        form.AddField("createdDate", createdDate.ToString());
+        form.AddField("carType", carType);
+        form.AddField("carYear", carYear);
+        form.AddField("insurance", insurance);
+        WWW www = new WWW(PostURL, form);
         yield return www;
         complete(www.text);
     }
@@ -300,7 +338,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator UpdateDriverCurrentLocation(long driverID, string currentLocation, string currentLocationLat, string currentLocationLng, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetUpdateDriverCurrentLocation?driverID=" + driverID + "&currentLocation=" + currentLocation + "&currentLocationLat=" + currentLocationLat + "&currentLocationLng=" + currentLocationLng + "";
+        string PostURL = ServiceUrl + "GetUpdateDriverCurrentLocation?driverID=" + driverID + "&currentLocation=" + Encode(currentLocation) + "&currentLocationLat=" + currentLocationLat + "&currentLocationLng=" + currentLocationLng + "";
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -374,7 +412,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator GetRateDriverByUser(long TripID, long UserID, long DriverID, int Rate, string Remarks, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetRateDriverByUser?TripID=" + TripID + "&UserID=" + UserID + "&DriverID=" + DriverID + "&Rate=" + Rate + "&Remarks=" + Remarks + "" + string.Empty;
+        string PostURL = ServiceUrl + "GetRateDriverByUser?TripID=" + TripID + "&UserID=" + UserID + "&DriverID=" + DriverID + "&Rate=" + Rate + "&Remarks=" + Encode(Remarks) + "" + string.Empty;
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -399,7 +437,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator GetUpdatePickUpDetails(long TripID, int Value, string Contact,string Phone,string Email, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetUpdatePickUpDetails?TripID=" + TripID + "&Value=" + Value + "&Contact=" + Contact + "&Phone=" + Phone + "&Email=" + Email + "";
+        string PostURL = ServiceUrl + "GetUpdatePickUpDetails?TripID=" + TripID + "&Value=" + Value + "&Contact=" + Encode(Contact) + "&Phone=" + Encode(Phone) + "&Email=" + Encode(Email) + "";
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -478,7 +516,7 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator GetForgetPassword(string UserEmail, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetForgetPassword?UserEmail=" + UserEmail;
+        string PostURL = ServiceUrl + "GetForgetPassword?UserEmail=" + Encode(UserEmail);
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -513,9 +551,14 @@ public class ServiceHelper : MonoBehaviour
     }
     public static IEnumerator SaveUserCard(long UserID, string CardNumber, string NameOnCard, string ExpiryDateMM, string ExpiryDateYYYY, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetSaveUserCard?UserID=" + UserID + "&CardNumber=" + CardNumber + "&NameOnCard=" + NameOnCard + "&ExpiryDateMM=" + ExpiryDateMM + "&ExpiryDateYYYY=" + ExpiryDateYYYY;
-        PostURL = PostURL.Replace(" ", "%20");
-        WWW www = new WWW(PostURL);
+        string PostURL = ServiceUrl + "GetSaveUserCard";
+        WWWForm form = new WWWForm();
+        form.AddField("UserID", UserID.ToString());
+        form.AddField("CardNumber", CardNumber);
+        form.AddField("NameOnCard", NameOnCard);
+        form.AddField("ExpiryDateMM", ExpiryDateMM);
+        form.AddField("ExpiryDateYYYY", ExpiryDateYYYY);
+        WWW www = new WWW(PostURL, form);
         yield return www;
         complete(www.text);
     }
@@ -532,16 +575,21 @@ public class ServiceHelper : MonoBehaviour
 
     public static IEnumerator GetAuthorizeddotnetExpress(long TripID, string CardNo, string CVV, string ExpDateMM, string ExpDateYYYY, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetAuthorizeddotnetExpress?TripID=" + TripID + "&CardNo=" + CardNo + "&ExpDateMM=" + ExpDateMM + "&ExpDateYYYY=" + ExpDateYYYY + "&CVV=" + CVV;
-        PostURL = PostURL.Replace(" ", "%20");
-        WWW www = new WWW(PostURL);
+        string PostURL = ServiceUrl + "GetAuthorizeddotnetExpress";
+        WWWForm form = new WWWForm();
+        form.AddField("TripID", TripID.ToString());
+        form.AddField("CardNo", CardNo);
+        form.AddField("ExpDateMM", ExpDateMM);
+        form.AddField("ExpDateYYYY", ExpDateYYYY);
+        form.AddField("CVV", CVV);
+        WWW www = new WWW(PostURL, form);
         yield return www;
         complete(www.text);
     }
 
     public static IEnumerator GetNearbyDrivers(decimal center_Lat, decimal center_Long, decimal limit, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "GetNearbyDrivers?center_Lat=" + center_Lat + "&center_Long=" + center_Long + "&limit=" + limit;
+        string PostURL = ServiceUrl + "GetNearbyDrivers?center_Lat=" + center_Lat.ToString(CultureInfo.InvariantCulture) + "&center_Long=" + center_Long.ToString(CultureInfo.InvariantCulture) + "&limit=" + limit.ToString(CultureInfo.InvariantCulture);
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -578,7 +626,7 @@ public class ServiceHelper : MonoBehaviour
 
     public static IEnumerator Get_StoreList_WithSearch(long UserID, int ItemCount, string SearchText, string Lat, string Lng, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "Get_StoreList_WithSearch?UserID=" + UserID + "&ItemCount=" + ItemCount + "&SearchText=" + SearchText + "&Lat=" + Lat + "&Lng=" + Lng;
+        string PostURL = ServiceUrl + "Get_StoreList_WithSearch?UserID=" + UserID + "&ItemCount=" + ItemCount + "&SearchText=" + Encode(SearchText) + "&Lat=" + Lat + "&Lng=" + Lng;
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -598,7 +646,7 @@ public class ServiceHelper : MonoBehaviour
 
     public static IEnumerator Get_StoreProductList_WithSearch(long StoreID, int ItemCount, string SearchText, Action<string> complete)
     {
-        string PostURL = ServiceUrl + "Get_StoreProductList_WithSearch?StoreID=" + StoreID + "&ItemCount=" + ItemCount + "&SearchText=" + SearchText;
+        string PostURL = ServiceUrl + "Get_StoreProductList_WithSearch?StoreID=" + StoreID + "&ItemCount=" + ItemCount + "&SearchText=" + Encode(SearchText);
         PostURL = PostURL.Replace(" ", "%20");
         Debug.Log(PostURL);
         WWW www = new WWW(PostURL);
@@ -683,7 +731,7 @@ public class ServiceHelper : MonoBehaviour
         decimal retVal = 0;
         try
         {
-            string str = Convert.ToString(input);
+            string str = Convert.ToString(input, CultureInfo.InvariantCulture);
 
 
             string[] amountarray = str.Split('.');

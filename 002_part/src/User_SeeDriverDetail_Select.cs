@@ -71,6 +71,7 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
             sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgDriver.sprite = sprite;
             txtDriverLoad.enabled = false;
+            ImgDriverLoading.SetActive(false);
         }
         yield return null;
     }
@@ -86,7 +87,6 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
             sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgCar.sprite = sprite;
             ImgCarLoading.SetActive(false);
-            ImgDriverLoading.SetActive(false);
         }
         yield return null;
     }

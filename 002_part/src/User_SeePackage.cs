@@ -53,19 +53,19 @@ public class User_SeePackage : MonoBehaviour
 
         if(imageURLWWW.error == null)
         {
+            // Each read of texture makes a new one, so it is read once.
+            Texture2D texture = imageURLWWW.texture;
             Sprite sprite = new Sprite();
-            sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
             imgPackage.sprite = sprite;
             imgLoader.enabled = false;
         }
         else
         {
             Debug.Log(imageURLWWW.error);
-            if (imageURLWWW.error.Contains("404"))
-            {
-                imgLoader.enabled = false;
-            }
+            imgLoader.enabled = false;
         }
+        imageURLWWW.Dispose();
         yield return null;
     }
 

@@ -53,7 +53,8 @@ public class User_SignUp_1 : MonoBehaviour
             txtFname.text = fname = objGetUserDetails.FirstName;
             txtLname.text = lname = objGetUserDetails.LastName;
             txtUsername.text = username = objGetUserDetails.UserName;
-            txtPassword.text = passwprd = objGetUserDetails.Password;
+            // The stored password is not shown or kept: the user types it again to update.
+            txtPassword.text = passwprd = string.Empty;
             txtPhone.text = phone = objGetUserDetails.Phone;
             txtUsername.enabled = false;
             btnCreateUser.text = "Update";
@@ -397,7 +398,7 @@ public class User_SignUp_1 : MonoBehaviour
                 txtUsername.text = s;
                 username = s;
 
-                s = N["Password"].Value;
+                s = string.Empty;
                 txtPassword.text = s;
                 passwprd = s;
 
@@ -428,7 +429,7 @@ public class User_SignUp_1 : MonoBehaviour
                     PostalCode = N["PostalCode"].Value == "null" ? string.Empty : N["PostalCode"].Value
                          ,
                     DriverStatusID = N["DriverStatusID"].AsInt,
-                    DateOfBirth = N["DateOfBirth"].Value == "null" ? string.Empty : N["DateOfBirth"].Value.Substring(0, 10)
+                    DateOfBirth = N["DateOfBirth"].Value.Length < 10 ? string.Empty : N["DateOfBirth"].Value.Substring(0, 10)
                          ,
                     DriverLicense = N["DriverLicense"].Value == "null" ? string.Empty : N["DriverLicense"].Value
                          ,

@@ -4,6 +4,7 @@ using UnityEngine.UI;
 using System;
 
 using System.Collections.Generic;
+using System.Globalization;
 
 using System.Linq;
 
@@ -159,16 +160,18 @@ public class User_StoreList : MonoBehaviour
 							
 						
 
-								// The search box is read again on every tick, so typing changes
-								// the text of later page requests without clearing rows already
-								// shown.
-								SearchText = txtSearch.text.Trim();
-								StartCoroutine(ServiceHelper.Get_StoreList_WithSearch(uid, itemcount, SearchText, Lat, Lng, (www) =>
+								// Later pages keep the text of the last Search, so typing
+								// without searching does not change them.
+								int page = itemcount;
+								string text = SearchText;
+								StartCoroutine(ServiceHelper.Get_StoreList_WithSearch(uid, page, text, Lat, Lng, (www) =>
 								{
-									// Page number advances as soon as any reply arrives, before it
-									// is parsed, so an empty or unparsable page still moves on.
+									// A reply for a page already loaded, or for an earlier search,
+									// is dropped. Otherwise the page number advances before the
+									// reply is parsed, so an empty or unparsable page still moves on.
 									// The once-a-second timer keeps asking for later pages until
 									// itemcount passes maxItemToshow.
+									if (page != itemcount || text != SearchText) return;
 									itemcount = itemcount + 1; 
 
 										Debug.Log(www.ToString());
@@ -555,8 +558,8 @@ public class User_StoreList : MonoBehaviour
 
    /// <summary>
    /// Starts the location service and reads the last fix at once. The wait loop only counts down
-   /// and does not yield, so it ends within the same frame, and lastData may still be empty if the
-   /// service has not yet started.
+   /// and does not yield, so it ends within the same frame; a service that has not yet started
+   /// leaves the default Lat and Lng.
    /// </summary>
    void GetDriverCurrentLocation()
     {
@@ -575,7 +578,7 @@ public class User_StoreList : MonoBehaviour
                 maxwait--;
             }
 
-            if (Input.location.status == LocationServiceStatus.Failed)
+            if (Input.location.status != LocationServiceStatus.Running)
             {
             }
             else
@@ -587,8 +590,8 @@ public class User_StoreList : MonoBehaviour
 					string lStr = "::" + currentGPSPosition.latitude + "//" + currentGPSPosition.longitude;
                 
 
-                Lat = Convert.ToString(currentGPSPosition.latitude);
-                Lng = Convert.ToString(currentGPSPosition.longitude);
+                Lat = Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture);
+                Lng = Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture);
 
 
                 // Saved so LoadData can fall back to the last known location when Lat or Lng is

@@ -223,9 +223,13 @@ public class User_StoreProductList : MonoBehaviour
             if (itemcount <= maxItemToshow)
             {
                 Debug.Log("Load Web Service 3" + itemcount);
-                SearchText = txtSearch.text.Trim();
-                StartCoroutine(ServiceHelper.Get_StoreProductList_WithSearch(StoreID,itemcount, SearchText, (www) =>
+                // Later pages keep the text of the last Search; a reply for a page already loaded,
+                // or for an earlier search, is dropped.
+                int page = itemcount;
+                string text = SearchText;
+                StartCoroutine(ServiceHelper.Get_StoreProductList_WithSearch(StoreID, page, text, (www) =>
                 {
+                    if (page != itemcount || text != SearchText) return;
                     itemcount = itemcount + 1;
                     Debug.Log(www.ToString());
                     var RawResult = SimpleJSON.JSON.Parse(www.ToString());
@@ -486,6 +490,7 @@ public class User_StoreProductList : MonoBehaviour
 
     public void Next()
     {
+        ShippingAdressTo = txtAddress.text;
 
         StartCoroutine(ServiceHelper.Get_UserAddressByUserID(StoreID, (www) =>
         {
@@ -617,17 +622,21 @@ public class User_StoreProductList : MonoBehaviour
         string line = string.Empty;
         string childLine = string.Empty;
         finaldetails = "Purchase and deliver from " + Storename + "   " + txtMoreComment.text;
+        ServiceHelper.OrderChild = string.Empty;
         foreach (CartItem c in objCart)
         {
             finaldetails = finaldetails + line + c.Productnmae + " X " + c.Qty;
             line = ", ";
 
-            ServiceHelper.OrderChild = ServiceHelper.OrderChild + childLine + c.ProductID + "," + c.Productnmae + "," + c.Price+ "," +0+","+c.Qty+"";
+            // The item's fields are joined with "," and the items with "|", so a name keeps neither.
+            ServiceHelper.OrderChild = ServiceHelper.OrderChild + childLine + c.ProductID + "," + c.Productnmae.Replace(",", " ").Replace("|", " ") + "," + c.Price+ "," +0+","+c.Qty+"";
           
           
 
             childLine = "|";
         }
+        // The trip and order records are joined with "|", so the comment and names keep none.
+        finaldetails = finaldetails.Replace("|", " ");
 
         ServiceHelper.Tripdetails = ServiceHelper.CurrentUserID + "|" + distance + "|" + finaldetails + "|" + this.ShippingAdressFrom + "|" + this.ShippingAdressTo + "|" + this.TotalPaybleShipping + "|" + ShipmentFrLat + "|" + ShipmentFrLng + "|" + this.ShipmentToLat + "|" + this.ShipmentToLng + "|car";
         ServiceHelper.Ordermaster = ServiceHelper.CurrentUserID + "|" + this.ShippingAdressTo + "|" + ShippingAdressTo + "|" + this.TotalPaybleAmount + "|" + StoreID + "|" + this.TotalPaybleTax  + "|" + this.TotalPaybleItemcost + "|" + this.TotalPaybleShipping + "|" + finaldetails;
@@ -678,14 +687,14 @@ public class User_StoreProductList : MonoBehaviour
         imgLoaderLogin.enabled = true;
         imgLoaderBackgroundLogin.enabled = true;
 
-        msg.color = Color.red;
-        msg.text = string.Empty;
+        msgLogin.color = Color.red;
+        msgLogin.text = string.Empty;
         if (txtEmail.text.Length > 0 && txtPassword.text.Length > 0)
         {
             bool isEmailAddressValidated = Regex.IsMatch(txtEmail.text.Trim(), @"\A(?:[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?)\Z", RegexOptions.IgnoreCase);
             if (!isEmailAddressValidated)
             {
-                msg.text = "Invalid email";
+                msgLogin.text = "Invalid email";
                 imgLoaderLogin.enabled = false;
                 imgLoaderBackgroundLogin.enabled = false;
             }
@@ -731,7 +740,7 @@ public class User_StoreProductList : MonoBehaviour
         }
         else
         {
-            msg.text = "Email or Password Missing.";
+            msgLogin.text = "Email or Password Missing.";
             imgLoaderLogin.enabled = false;
             imgLoaderBackgroundLogin.enabled = false;
         }
@@ -769,7 +778,7 @@ public class User_StoreProductList : MonoBehaviour
         imgLoaderCoverOverAll.SetActive(true);
         imgLoaderExpressOverall.SetActive(true);
 
-        msg.text = string.Empty;
+        msgReg.text = string.Empty;
         int mode = 1;
         if (txtFname.text.Length > 0 && txtLname.text.Length > 0 && txtUsername.text.Length > 0 && txtPasswordReg.text.Length > 0 && txtPhone.text.Length > 0)
         {
@@ -828,12 +837,18 @@ public class User_StoreProductList : MonoBehaviour
                                     }
                                     else
                                     {
-                                        msg.text = "Please try again later.";
+                                        msgReg.text = "Please try again later.";
 
                                         imgLoaderCoverOverAll.SetActive(false);
                                         imgLoaderExpressOverall.SetActive(false);
                                     }
 
+                                }
+                                else
+                                {
+                                    msgReg.text = "Please try again later.";
+                                    imgLoaderCoverOverAll.SetActive(false);
+                                    imgLoaderExpressOverall.SetActive(false);
                                 }
                             }));
 
@@ -849,6 +864,12 @@ public class User_StoreProductList : MonoBehaviour
                             imgLoaderCoverOverAll.SetActive(false);
                             imgLoaderExpressOverall.SetActive(false);
                         }
+                    }
+                    else
+                    {
+                        msgReg.text = "Please try again later.";
+                        imgLoaderCoverOverAll.SetActive(false);
+                        imgLoaderExpressOverall.SetActive(false);
                     }
 
                 }));
@@ -905,12 +926,12 @@ public class User_StoreProductList : MonoBehaviour
         {
             if (ValidateEntry())
             {
-                //Save card details on player prefab
-                PlayerPrefs.SetString("CardNumber", txtCardNumber.text.Trim());
+                //Save card details on player prefab; the card number and security code are not kept
+                PlayerPrefs.DeleteKey("CardNumber");
                 PlayerPrefs.SetString("NameOnCard", txtNameoncard.text.Trim());
                 PlayerPrefs.SetString("ExpiryDateMM", txtExpirationMM.text.Trim());
                 PlayerPrefs.SetString("ExpiryDateYYYY", txtExpirationYYYY.text.Trim());
-                PlayerPrefs.SetString("CVV", txtSecuritycode.text.Trim());
+                PlayerPrefs.DeleteKey("CVV");
 
 
                 StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(TripID, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (ZZZ) =>
@@ -974,7 +995,7 @@ public class User_StoreProductList : MonoBehaviour
 
                 if (txtCardNumber.text.Trim().Length == 16)
                 {
-                    if (txtSecuritycode.text.Trim().Length < 4)
+                    if (txtSecuritycode.text.Trim().Length == 3 || txtSecuritycode.text.Trim().Length == 4)
                     {
 
                         if (txtExpirationMM.text.Trim().Length == 2 && txtExpirationYYYY.text.Trim().Length == 4)
@@ -1018,6 +1039,7 @@ public class User_StoreProductList : MonoBehaviour
         }
         catch
         {
+            msg.text = "**Invalid expiration date.";
         }
 
 

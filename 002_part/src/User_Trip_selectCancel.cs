@@ -27,6 +27,7 @@ public class User_Trip_selectCancel : MonoBehaviour
             {
                 Fare = N["EstimatedFare"].Value;
                 TripStatusID = N["TripStatusID"].AsInt;
+                Paid = N["Paid"].AsInt;
             }
         }));
     }

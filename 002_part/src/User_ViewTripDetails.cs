@@ -135,19 +135,17 @@ public class User_ViewTripDetails : MonoBehaviour {
 				//txtDurationToDestination
 				string Durationdes= tripDetails ["DurationToDestination"].Value.ToUpper();
 				// With no duration from the server, a value is computed instead. Status 4 to 6
-				// measures from the current location to the start point, 7 to 9 measures to the
-				// end point, and any other status uses the fixed text "20". " Mins" is appended in
-				// all three cases.
+				// takes the travel time from the current location to the start point, 7 to 9 to
+				// the end point, and any other status uses the fixed text "20 Mins".
 				if (Durationdes.Length < 1) {
 					
 					if (TripStatusID == 4 || TripStatusID == 5 || TripStatusID == 6) {
-						Durationdes = GoogleMapHelper.GetDistanceInKMByPlace (CurrentLocation, tripDetails ["StartPoint"].Value).ToString ();
+						Durationdes = GoogleMapHelper.GetDuration (CurrentLocation, tripDetails ["StartPoint"].Value).ToUpper ();
 					}else if (TripStatusID == 7 || TripStatusID == 8 || TripStatusID == 9) {
-						Durationdes = GoogleMapHelper.GetDistanceInKMByPlace (CurrentLocation, tripDetails ["EndPoint"].Value).ToString ();
+						Durationdes = GoogleMapHelper.GetDuration (CurrentLocation, tripDetails ["EndPoint"].Value).ToUpper ();
 					} else {
-						Durationdes = "20";
+						Durationdes = "20 Mins";
 					}
-					Durationdes = Durationdes+ " Mins";
 				}
 
 				txtDurationToDestination.text = Durationdes;
@@ -279,6 +277,7 @@ public class User_ViewTripDetails : MonoBehaviour {
 		StartCoroutine(Map());
 		
 	}
+	Sprite mapSprite;
 	IEnumerator Map(){
 		// IsRoadMap 1 gives a road map; any other value gives satellite.
 		string maptype=(IsRoadMap==1)?MapType.roadmap.ToString():MapType.satellite.ToString();
@@ -300,7 +299,12 @@ public class User_ViewTripDetails : MonoBehaviour {
 			Debug.Log(req.response.Bytes.Length);
 			tex.LoadImage(req.response.Bytes);
 			Debug.Log(tex.width);
-			ImgMap.sprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.height), new Vector2(0.5f, 0.5f), 100.0f);
+			// The map made before is released before it is replaced.
+			if (mapSprite != null) {
+				Destroy(mapSprite.texture);
+				Destroy(mapSprite);
+			}
+			ImgMap.sprite = mapSprite = Sprite.Create(tex, new Rect(0,0,tex.width,tex.height), new Vector2(0.5f, 0.5f), 100.0f);
 		}
 	}
 

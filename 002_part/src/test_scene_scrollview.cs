@@ -57,7 +57,7 @@ public class test_scene_scrollview : MonoBehaviour {
 						Status=Convert.ToString(resp1[i]["Status"].Value);
 					}
 					string txtInfo=string.Empty+"$"
-						+Convert.ToDecimal(resp1[i]["EstimatedFare"].Value)
+						+Convert.ToDecimal(resp1[i]["EstimatedFare"].Value)+" "
 							+Convert.ToString(resp1[i]["GoodDescription"].Value)
 							+"\n";
 					txtInfo=txtInfo+Status+"\n";
@@ -128,12 +128,12 @@ public class test_scene_scrollview : MonoBehaviour {
 					pre=num_Rows;
 					// Offset for the next row is 350 plus 80 per line beyond two. For example, 5
 					// lines add 350 + 240 = 590, and 1 line adds 270.
-					LastBtnPositionY=LastBtnPositionY+350+(80*(num_Rows-2));
+					float rowHeight=350+(80*(num_Rows-2));
+					LastBtnPositionY=LastBtnPositionY+rowHeight;
 					
 					RectTransform myRTransform = btnGo.GetComponent<RectTransform> ();
-					// The button's height is set to the running total of all rows so far, not to
-					// this row's own height.
-					myRTransform.sizeDelta = new Vector2 (0f, LastBtnPositionY);
+					// The button is as tall as its own row.
+					myRTransform.sizeDelta = new Vector2 (0f, rowHeight);
 				}
 				
 			}

@@ -1,8 +1,8 @@
 // Stand-in server for the three outside services the client calls: the delivery web service
-// (/api/Account/...), the delivery site (/Images/..., /Content/...) and the Google Maps web
-// services (/maps/api/...). Data lives in memory, seeded from seed.json beside it; every reply is
-// worked out from the request and that data. The card payment is a billing stand-in: it answers
-// unpaid unless a test's own code sets Billing.Approves.
+// (/api/Account/..., a GET query or a POST form), the delivery site (/Images/..., /Content/...)
+// and the Google Maps web services (/maps/api/...). Data lives in memory, seeded from seed.json
+// beside it; every reply is worked out from the request and that data. The card payment is a
+// billing stand-in: it answers unpaid unless a test's own code sets Billing.Approves.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -113,6 +113,7 @@ namespace DeliveryServer
                 await next();
             });
             app.MapGet("/api/Account/{name}", (string name, HttpRequest r) => { lock (gate) return Account(name, r); });
+            app.MapPost("/api/Account/{name}", async (string name, HttpRequest r) => { await r.ReadFormAsync(); lock (gate) return Account(name, r); });
             app.MapPost("/api/Account/Upload", async (HttpRequest r) => { IFormCollection f = await r.ReadFormAsync(); lock (gate) return Upload(f); });
             app.MapPost("/api/Account/POST_SaveOrder", async (HttpRequest r) => { IFormCollection f = await r.ReadFormAsync(); lock (gate) return SaveOrder(f); });
             app.MapGet("/maps/api/{**service}", (string service, HttpRequest r) => { lock (gate) return Maps(service, r); });
@@ -120,7 +121,7 @@ namespace DeliveryServer
         }
 
         static IResult J(object o) { return Results.Json(o, Json); }
-        static string S(HttpRequest r, string k) { return r.Query[k].ToString(); }
+        static string S(HttpRequest r, string k) { return (r.HasFormContentType ? r.Form[k] : r.Query[k]).ToString(); }
         static long L(HttpRequest r, string k) { return long.TryParse(S(r, k), NumberStyles.Integer, Inv, out long v) ? v : 0; }
         static double D(HttpRequest r, string k) { return double.TryParse(S(r, k), NumberStyles.Float, Inv, out double v) ? v : 0; }
         static string Blank(string s) { return string.IsNullOrEmpty(s) ? null : s; }

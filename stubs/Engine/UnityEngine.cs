@@ -305,6 +305,7 @@ namespace UnityEngine
         public static int GetInt(string key) { return Values.TryGetValue(key, out object v) && v is int i ? i : 0; }
         public static void SetString(string key, string value) { Values[key] = value ?? string.Empty; Save(); }
         public static void SetInt(string key, int value) { Values[key] = value; Save(); }
+        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
     }
 
     public static class Application
@@ -412,6 +413,7 @@ namespace UnityEngine
         }
 
         public void Play() { isPlaying = true; }
+        public void Stop() { isPlaying = false; }
         public Color[] GetPixels() { return Enumerable.Repeat(Color.grey, width * height).ToArray(); }
     }
 
