@@ -1,7 +1,6 @@
 using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
-using EasyDownloader;
 
 public class User_SeeDriverDetail_Select : MonoBehaviour
 {

@@ -2,7 +2,6 @@ using System;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
-using EasyDownloader;
 public class User_SignUp_1 : MonoBehaviour
 {
     public Text btnCreateUser;

@@ -6,9 +6,7 @@ using SimpleJSON;
 using UnityEngine.UI;
 
 
-using EasyDownloader.Packages;
 using UnityEngine.EventSystems;
-using EasyDownloader;
 
 using System.Net.Security;
 using System.Security.Cryptography.X509Certificates;
