@@ -41,7 +41,7 @@ public class DriverSignUp : MonoBehaviour {
 		}
 		IsEditable = UpdateDriverInfos.IsEditable;
 		if (IsEditable >0) {
-			LoadDriverDate(UpdateDriverInfos.DrverID);	
+			LoadDriverData(UpdateDriverInfos.DrverID);	
 		}
 	}
 	
@@ -121,7 +121,7 @@ public class DriverSignUp : MonoBehaviour {
 		msg.text = string.Empty;
 	}
 
-	private void LoadDriverDate (long DriverID)
+	private void LoadDriverData (long DriverID)
     {
         StartCoroutine(ServiceHelper.GetDriverDetalisByDriverID(DriverID, (string www) =>
         {

@@ -39,7 +39,7 @@ public class DriverSignUp_2 : MonoBehaviour {
 		}
 		IsEditable = UpdateDriverInfos.IsEditable;
 		if (IsEditable > 0 && address == null && city == null && county == null & state ==null && postalcode == null) {
-			LoadDriverDate(DriverSignUp.objGetDriverDetails);
+			LoadDriverData(DriverSignUp.objGetDriverDetails);
 		}
 	}
 	
@@ -68,10 +68,10 @@ public class DriverSignUp_2 : MonoBehaviour {
 			UserID=UpdateDriverInfos.UserID;
 		}
 
-        StartCoroutine(ServiceHelper.GetInserUpdateUser(type, DriverSignUp_2.UserID , DriverSignUp.username, DriverSignUp.passwprd, DriverSignUp.fname, DriverSignUp.lname, DriverSignUp.phone, txtAddress.text, txtCity.text, txtState.text, txtCountry.text, txtPostalcode.text, DateTime.Now,(string ZZZ) =>
+        StartCoroutine(ServiceHelper.GetInserUpdateUser(type, DriverSignUp_2.UserID , DriverSignUp.username, DriverSignUp.passwprd, DriverSignUp.fname, DriverSignUp.lname, DriverSignUp.phone, txtAddress.text, txtCity.text, txtState.text, txtCountry.text, txtPostalcode.text, DateTime.Now,(string www) =>
         {
-            Debug.Log(ZZZ.ToString());
-            JSONNode N = JSON.Parse(ZZZ.ToString());
+            Debug.Log(www.ToString());
+            JSONNode N = JSON.Parse(www.ToString());
             if (N != null)
             {
                 int successcode = N["success"].AsInt;
@@ -100,7 +100,7 @@ public class DriverSignUp_2 : MonoBehaviour {
 		txtPostalcode.text = string.Empty;
 	}
 
-	private void LoadDriverDate (ServiceHelper.GetDriverDetails objGetDriverDetails)
+	private void LoadDriverData (ServiceHelper.GetDriverDetails objGetDriverDetails)
     {
         
         txtAddress.text = address = objGetDriverDetails.Address;

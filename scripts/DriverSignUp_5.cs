@@ -36,7 +36,7 @@ public class DriverSignUp_5 : MonoBehaviour
         if (IsEditable > 0 && txtDOB.text.Length <= 0 && txtDriverLicense.text.Length <= 0 && txtCarYear.text.Length <= 0)
         {
             Debug.Log("IsEditable : " + IsEditable);
-            LoadDriverDate(DriverSignUp.objGetDriverDetails);
+            LoadDriverData(DriverSignUp.objGetDriverDetails);
 
         }
 
@@ -92,19 +92,19 @@ public class DriverSignUp_5 : MonoBehaviour
                 driverTypeId, 0, dateOfBirth, string.Empty, null, 0,
                 txtDriverLicense.text, false, string.Empty, DateTime.Now,
                 System.Convert.ToString(ddlCartype.captionText.text),
-                txtCarYear.text.Trim(), string.Empty, (string ZZZ) =>
+                txtCarYear.text.Trim(), string.Empty, (string www) =>
                 {
 
-                    Debug.Log(ZZZ.ToString());
-                    var mySQL = JSON.Parse(ZZZ.ToString());
-                    if (mySQL != null)
+                    Debug.Log(www.ToString());
+                    var N = JSON.Parse(www.ToString());
+                    if (N != null)
                     {
-                        int successCount = mySQL["success"].AsInt;
+                        int successCount = N["success"].AsInt;
                         // Only an exact 1 counts as success; the returned ID replaces DrverID
                         // before the picture scene reads it.
                         if (successCount == 1)
                         {
-                            DrverID = mySQL["ID"].AsInt;
+                            DrverID = N["ID"].AsInt;
                             Debug.Log("DrverID : " + DrverID);
                             Application.LoadLevel("DriverSignup_Picture");
                         }
@@ -171,9 +171,9 @@ public class DriverSignUp_5 : MonoBehaviour
                 Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture), Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture), (string www) =>
                 {
                     Debug.Log(www.ToString());
-                    var mySQL = JSON.Parse(www.ToString());
+                    var N = JSON.Parse(www.ToString());
                     // A reply that is not JSON counts as no success.
-                    int successCount = mySQL == null ? 0 : mySQL["success"].AsInt;
+                    int successCount = N == null ? 0 : N["success"].AsInt;
                     if (successCount > 0)
                     {
                         LocationUpdated = 1;
@@ -181,7 +181,7 @@ public class DriverSignUp_5 : MonoBehaviour
                 }));
         }
     }
-    private void LoadDriverDate(ServiceHelper.GetDriverDetails objGetDriverDetails)
+    private void LoadDriverData(ServiceHelper.GetDriverDetails objGetDriverDetails)
     {
         txtDOB.text = objGetDriverDetails.DateOfBirth;
         txtDriverLicense.text = objGetDriverDetails.DriverLicense;

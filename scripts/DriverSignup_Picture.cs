@@ -95,11 +95,11 @@ public class DriverSignup_Picture : MonoBehaviour
             {
                 Debug.Log(www.ToString());
 
-                var mySQL = JSON.Parse(www.ToString());
+                var N = JSON.Parse(www.ToString());
                 int successCount = 0;
-                if (mySQL != null)
+                if (N != null)
                 {
-                    successCount = mySQL["success"].AsInt;
+                    successCount = N["success"].AsInt;
                 }
                 msg.text = successCount == 1 ? "**Photo taken successfully" : "**Please try again.";
 

@@ -131,7 +131,7 @@ public Text btnAuTo3Text;
         TripID = 0;
         ServiceHelper.IsLandFill = 0;
         ServiceHelper.IsRideShare = 0;
-        GetDriverCurrentLocation();
+        GetCurrentLocation();
         SetUpGPS();
     }
 
@@ -154,11 +154,11 @@ public Text btnAuTo3Text;
         PlayerPrefs.SetString("CurrentLocationLat", CurrentLocationLat);
         PlayerPrefs.SetString("CurrentLocationLon", CurrentLocationLon);
     }
-    void GetDriverCurrentLocation()
+    void GetCurrentLocation()
     {
         string latstring = "51.0485";
         string lonstring = "-114.0708";
-        Debug.Log("GetDriverCurrentLocation()");
+        Debug.Log("GetCurrentLocation()");
         Input.location.Start(0.05f);
         int maxWait = 1000;
         if (Input.location.isEnabledByUser)
@@ -324,7 +324,7 @@ public Text btnAuTo3Text;
                  PlayerPrefs.SetString("LastScene", "FirstScene");
                  Application.LoadLevel("User_StoreList");
          }
-         void CalUser_MyTrip()
+         void CallUser_NearBy_Drivers()
          {
              PlayerPrefs.SetString("LastScene", "FirstScene");
              Application.LoadLevel("User_NearBy_Drivers");
@@ -664,7 +664,7 @@ public Text btnAuTo3Text;
                 newPanel.GetComponent<ctl_dest>().FullDest = arrDestinations[i];
                 newPanel.GetComponent<ctl_dest>().index = i;
                 Button cancel = newPanel.GetComponent<ctl_dest>().cancel;
-                AddListenerNO(cancel, i);
+                AddListenerCancelDest(cancel, i);
 			}
 		}
         else
@@ -673,9 +673,9 @@ public Text btnAuTo3Text;
 			ScrollView.SetActive(false);
         }
 	}
-    void AddListenerNO(Button b, int index)
+    void AddListenerCancelDest(Button b, int index)
     {
-        Debug.Log("================AddListenerNO=====================");
+        Debug.Log("================AddListenerCancelDest=====================");
         // Captures index by value for this row. The rows are rebuilt after every change, so each
         // index matches the current list order.
         b.GetComponent<Button>().onClick.AddListener(() => CancelDest(index));

@@ -209,9 +209,9 @@ public class Login : MonoBehaviour
                             PlayerPrefs.SetString("AppCurrentUserName", ServiceHelper.CurrentUserName);
                             // A user with a driver record goes to the driver trip list. Anyone
                             // else follows the user flow.
-                            StartCoroutine(ServiceHelper.GetDriverIDByUserID(UserID, (string FFF) =>
+                            StartCoroutine(ServiceHelper.GetDriverIDByUserID(UserID, (string driverReply) =>
                             {
-                                SimpleJSON.JSONNode jsonDriverData = SimpleJSON.JSON.Parse(FFF.ToString());
+                                SimpleJSON.JSONNode jsonDriverData = SimpleJSON.JSON.Parse(driverReply.ToString());
                                 DriverID = jsonDriverData["ID"].AsInt;
                                 if (DriverID > 0)
                                 {

@@ -66,15 +66,15 @@ public class Paypal_Express_CheckOut : MonoBehaviour
                 PlayerPrefs.DeleteKey("CVV");
 
                 string Expirydate =txtExpirationMM.text.Trim()+txtExpirationYYYY.text.Trim();
-				StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(User_Trip_selectCancel.TripId, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (string ZZZ) =>
+				StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(User_Trip_selectCancel.TripId, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (string www) =>
                                                                          {
-                    Debug.Log(ZZZ.ToString());
+                    Debug.Log(www.ToString());
 
-					var Z = SimpleJSON.JSON.Parse(ZZZ.ToString());
-					if (Z != null)
+					var N = SimpleJSON.JSON.Parse(www.ToString());
+					if (N != null)
 					{
-						int success =Z["success"].AsInt;
-						string message = Z["Message"].Value;
+						int success =N["success"].AsInt;
+						string message = N["Message"].Value;
 				
 						if (success == 1)
 						{

@@ -141,11 +141,11 @@ public class User_SignUp_1 : MonoBehaviour
                                                                 , string.Empty
                                                                 , string.Empty
                                                                 , string.Empty
-                                                                , DateTime.Now, (ZZZ) =>
+                                                                , DateTime.Now, (www) =>
                                                                 {
-                                                                    Debug.Log(ZZZ.ToString());
+                                                                    Debug.Log(www.ToString());
 
-                                                                    var N = SimpleJSON.JSON.Parse(ZZZ.ToString());
+                                                                    var N = SimpleJSON.JSON.Parse(www.ToString());
                                                                     if (N != null)
                                                                     {
                                                                         int flag = N["success"].AsInt;
@@ -157,11 +157,11 @@ public class User_SignUp_1 : MonoBehaviour
 
                                                                             if (TripID > 0)
                                                                             {
-                                                                                StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,1, (XXX1) =>
+                                                                                StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,1, (tripReply) =>
                                                                                 {
-                                                                                    Debug.Log(XXX1.ToString());
-                                                                                    var NNNN = SimpleJSON.JSON.Parse(XXX1.ToString());
-                                                                                    int flag1 = NNNN["ID"].AsInt;
+                                                                                    Debug.Log(tripReply.ToString());
+                                                                                    var N1 = SimpleJSON.JSON.Parse(tripReply.ToString());
+                                                                                    int flag1 = N1["ID"].AsInt;
                                                                                     if (flag1 == 1)
                                                                                     {
                                                                                         ClearUserDetails();
@@ -222,11 +222,11 @@ public class User_SignUp_1 : MonoBehaviour
                                                                     , string.Empty
                                                                     , string.Empty
                                                                     , string.Empty
-                                                                    , DateTime.Now, (ZZZ) =>
+                                                                    , DateTime.Now, (saveReply) =>
                                                                     {
-                                                                        Debug.Log(ZZZ.ToString());
+                                                                        Debug.Log(saveReply.ToString());
 
-                                                                        var N2 = SimpleJSON.JSON.Parse(ZZZ.ToString());
+                                                                        var N2 = SimpleJSON.JSON.Parse(saveReply.ToString());
                                                                         if (N2 != null)
                                                                         {
                                                                             int flag2 = N2["success"].AsInt;
@@ -238,10 +238,10 @@ public class User_SignUp_1 : MonoBehaviour
 
                                                                                 if (TripID > 0)
                                                                                 {
-                                                                                    StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,2, (XXX1) =>
+                                                                                    StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,2, (tripReply) =>
                                                                                     {
-                                                                                        Debug.Log(XXX1.ToString());
-                                                                                        var N1 = SimpleJSON.JSON.Parse(XXX1.ToString());
+                                                                                        Debug.Log(tripReply.ToString());
+                                                                                        var N1 = SimpleJSON.JSON.Parse(tripReply.ToString());
                                                                                         int flag1 = N1["ID"].AsInt;
                                                                                         if (flag1 == 1)
                                                                                         {
@@ -378,7 +378,7 @@ public class User_SignUp_1 : MonoBehaviour
         return success;
     }
 
-    private void LoadDriverDate(long UserID)
+    private void LoadUserData(long UserID)
     {
         StartCoroutine(ServiceHelper.GetUserDetalisByUserID(UserID, (www) =>
         {

@@ -19,7 +19,7 @@ public class User_Signed_Drivers : MonoBehaviour
 
         TripId = User_MyTrip.SelectedTripId;
 
-        ProcessBooksForGameList();
+        LoadSignedDrivers();
 
     }
 
@@ -27,7 +27,7 @@ public class User_Signed_Drivers : MonoBehaviour
     {
     }
 
-    private void ProcessBooksForGameList()
+    private void LoadSignedDrivers()
     {
         // ===================================READING IS READ OUT==================================================
         StartCoroutine(ServiceHelper.GetUserTripAndtripToDriverData(TripId, (www) =>

@@ -82,7 +82,7 @@ public class User_StoreList : MonoBehaviour
     {
         SearchText = txtSearch.text;
 
-        GetDriverCurrentLocation();
+        GetCurrentLocation();
 
         Debug.Log("Current Lat -- " + PlayerPrefs.GetString("CurrentLocationLat"));
 
@@ -268,7 +268,7 @@ public class User_StoreList : MonoBehaviour
 
                                     // records is always empty here; it is passed through to GoNext
                                     // unchanged.
-                                    AddListenerNO(b, newButton, records);
+                                    AddListenerGoNext(b, newButton, records);
 
                                     // iCtlNo counts placed rows and fixes both the panel height
                                     // and the next row's position, so it must rise only when a
@@ -311,7 +311,7 @@ public class User_StoreList : MonoBehaviour
     }
 
 
-    void AddListenerNO(Button b, GameObject newButton, string records)
+    void AddListenerGoNext(Button b, GameObject newButton, string records)
     {
         b.GetComponent<Button>().onClick.AddListener(delegate
         {
@@ -561,7 +561,7 @@ public class User_StoreList : MonoBehaviour
    /// and does not yield, so it ends within the same frame; a service that has not yet started
    /// leaves the default Lat and Lng.
    /// </summary>
-   void GetDriverCurrentLocation()
+   void GetCurrentLocation()
     {
         // Start the location service, then check if user has it enabled
         Input.location.Start(0.5f);

@@ -281,7 +281,7 @@ public class User_StoreProductList : MonoBehaviour
                                 newButton.GetComponent<ctl_StoreProductItem>().Productdescription = System.Convert.ToString(RawResult[i]["ProductDesc"].Value);
                                 newButton.GetComponent<ctl_StoreProductItem>().Price = System.Convert.ToDecimal(RawResult[i]["Price"].Value);
 
-                                AddListenerNO(newB, newButton, record);
+                                AddListenerGoNext(newB, newButton, record);
                                 iCtlNo++;
 
 
@@ -313,7 +313,7 @@ public class User_StoreProductList : MonoBehaviour
 
     }
 
-    void AddListenerNO(Button b, GameObject newButton, string record)
+    void AddListenerGoNext(Button b, GameObject newButton, string record)
     {
         b.GetComponent<Button>().onClick.AddListener(() => { GoNext(newButton, record); });
     }
@@ -431,7 +431,7 @@ public class User_StoreProductList : MonoBehaviour
         {
             CartItem Cart = new CartItem();
             Cart.ProductID = Convert.ToInt64(hdnProductID.text);
-            Cart.Productnmae = Convert.ToString(txtProductName.text);
+            Cart.Productname = Convert.ToString(txtProductName.text);
             Cart.ProductDesc = Convert.ToString(txtDescription.text);
             Cart.Qty = Convert.ToInt16(txtQty.text);
             Cart.Price = Convert.ToDecimal(txtPrice.text);
@@ -574,7 +574,7 @@ public class User_StoreProductList : MonoBehaviour
             rectTransform.sizeDelta = scaleVector;
 
 
-            newButton.GetComponent<ctl_CartItem>().txtProduct.text = c.Productnmae;
+            newButton.GetComponent<ctl_CartItem>().txtProduct.text = c.Productname;
             newButton.GetComponent<ctl_CartItem>().txtQty.text = Convert.ToString(c.Qty) + " X $" + c.Price + "";
 
 
@@ -582,7 +582,7 @@ public class User_StoreProductList : MonoBehaviour
             //Hidden
             newButton.GetComponent<ctl_CartItem>().ProductID = c.ProductID;
             
-            newButton.GetComponent<ctl_CartItem>().Productname = c.Productnmae;
+            newButton.GetComponent<ctl_CartItem>().Productname = c.Productname;
             newButton.GetComponent<ctl_CartItem>().Qty = c.Qty;
             newButton.GetComponent<ctl_CartItem>().Price = c.Price;
 
@@ -625,11 +625,11 @@ public class User_StoreProductList : MonoBehaviour
         ServiceHelper.OrderChild = string.Empty;
         foreach (CartItem c in objCart)
         {
-            finaldetails = finaldetails + line + c.Productnmae + " X " + c.Qty;
+            finaldetails = finaldetails + line + c.Productname + " X " + c.Qty;
             line = ", ";
 
             // The item's fields are joined with "," and the items with "|", so a name keeps neither.
-            ServiceHelper.OrderChild = ServiceHelper.OrderChild + childLine + c.ProductID + "," + c.Productnmae.Replace(",", " ").Replace("|", " ") + "," + c.Price+ "," +0+","+c.Qty+"";
+            ServiceHelper.OrderChild = ServiceHelper.OrderChild + childLine + c.ProductID + "," + c.Productname.Replace(",", " ").Replace("|", " ") + "," + c.Price+ "," +0+","+c.Qty+"";
           
           
 
@@ -815,11 +815,11 @@ public class User_StoreProductList : MonoBehaviour
                         Debug.Log("IsAvailable : " + IsAvailable);
                         if (IsAvailable == 1)
                         {
-                            StartCoroutine(ServiceHelper.GetInserUpdateUser(mode, 0, txtUsername.text.Trim(), txtPasswordReg.text.Trim(), txtFname.text.Trim(), txtLname.text.Trim(), txtPhone.text.Trim(), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, System.DateTime.Now, (ZZZ) =>
+                            StartCoroutine(ServiceHelper.GetInserUpdateUser(mode, 0, txtUsername.text.Trim(), txtPasswordReg.text.Trim(), txtFname.text.Trim(), txtLname.text.Trim(), txtPhone.text.Trim(), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, System.DateTime.Now, (saveReply) =>
                             {
 
-                                Debug.Log(ZZZ.ToString());
-                                var UserRawResult = SimpleJSON.JSON.Parse(ZZZ.ToString());
+                                Debug.Log(saveReply.ToString());
+                                var UserRawResult = SimpleJSON.JSON.Parse(saveReply.ToString());
 
                                 if (UserRawResult != null)
                                 {
@@ -934,10 +934,10 @@ public class User_StoreProductList : MonoBehaviour
                 PlayerPrefs.DeleteKey("CVV");
 
 
-                StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(TripID, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (ZZZ) =>
+                StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(TripID, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (www) =>
                 {
-                    Debug.Log(ZZZ.ToString());
-                    var VerificationRawResult = SimpleJSON.JSON.Parse(ZZZ.ToString());
+                    Debug.Log(www.ToString());
+                    var VerificationRawResult = SimpleJSON.JSON.Parse(www.ToString());
 
                     if (VerificationRawResult != null)
                     {
@@ -1167,7 +1167,7 @@ public class User_StoreProductList : MonoBehaviour
 	public class CartItem
 	{
 		public long ProductID { get; set; }
-		public string Productnmae { get; set; }
+		public string Productname { get; set; }
 		public string ProductDesc { get; set; }
 		public int Qty { get; set; }
 		public decimal Price { get; set; }

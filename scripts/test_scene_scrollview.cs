@@ -85,7 +85,7 @@ public class test_scene_scrollview : MonoBehaviour {
 					rectTransform.sizeDelta = mypos;
 					int Paid=Convert.ToInt16(resp1[i]["Paid"].Value);
 					Button btnGo = newButton.GetComponent<ctl_UserTripItem> ().btnGo;
-					AddListenerNO(btnGo, newButton);
+					AddListenerGoNext(btnGo, newButton);
 					
 					
 					newButton.GetComponent<ctl_UserTripItem> ().TripID=Convert.ToInt64(resp1[i]["TripID"].Value);
@@ -143,8 +143,8 @@ public class test_scene_scrollview : MonoBehaviour {
 		
 	}
 	
-	private void AddListenerNO ( Button b,GameObject newButton) {
-		Debug.Log("================AddListenerNO=====================");
+	private void AddListenerGoNext ( Button b,GameObject newButton) {
+		Debug.Log("================AddListenerGoNext=====================");
 		
 		b.GetComponent<Button>().onClick.AddListener(() => {
 			GoNext(newButton);
