@@ -77,8 +77,8 @@ public class DriverSignUp : MonoBehaviour {
 				{
 					StartCoroutine(ServiceHelper.GetCheckUserNameAvailability(txtUsername.text,(string www) =>
                     {
-                        Debug.Log(www.ToString());
-                        JSONNode N = JSON.Parse(www.ToString());
+                        Debug.Log(www);
+                        JSONNode N = JSON.Parse(www);
                         if (N != null)
                         {
                             
@@ -125,7 +125,7 @@ public class DriverSignUp : MonoBehaviour {
     {
         StartCoroutine(ServiceHelper.GetDriverDetalisByDriverID(DriverID, (string www) =>
         {
-            JSONNode N = JSON.Parse(www.ToString());
+            JSONNode N = JSON.Parse(www);
             if (N != null)
             {
                 string driverfname = N["FirstName"].Value;

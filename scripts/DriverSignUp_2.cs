@@ -70,8 +70,8 @@ public class DriverSignUp_2 : MonoBehaviour {
 
         StartCoroutine(ServiceHelper.GetInserUpdateUser(type, DriverSignUp_2.UserID , DriverSignUp.username, DriverSignUp.passwprd, DriverSignUp.fname, DriverSignUp.lname, DriverSignUp.phone, txtAddress.text, txtCity.text, txtState.text, txtCountry.text, txtPostalcode.text, DateTime.Now,(string www) =>
         {
-            Debug.Log(www.ToString());
-            JSONNode N = JSON.Parse(www.ToString());
+            Debug.Log(www);
+            JSONNode N = JSON.Parse(www);
             if (N != null)
             {
                 int successcode = N["success"].AsInt;

@@ -75,8 +75,8 @@ public class DriverSignUp_4 : MonoBehaviour {
 				System.Convert.ToInt32(DriverSignUp_3.CreditCardSecurityCode), DriverSignUp_3.DriverLicense, false,
 				txtLocation.text, System.DateTime.Now, string.Empty, string.Empty, string.Empty, (string www) =>
 				{
-					Debug.Log(www.ToString());
-					JSONNode N = JSON.Parse(www.ToString());
+					Debug.Log(www);
+					JSONNode N = JSON.Parse(www);
 					if (N != null)
 					{
 						if (N["success"].AsInt == 1)

@@ -91,12 +91,12 @@ public class DriverSignUp_5 : MonoBehaviour
             StartCoroutine(ServiceHelper.GetInsertUpdateDriver(newAdded, DrverID, UserID,
                 driverTypeId, 0, dateOfBirth, string.Empty, null, 0,
                 txtDriverLicense.text, false, string.Empty, DateTime.Now,
-                System.Convert.ToString(ddlCartype.captionText.text),
+                ddlCartype.captionText.text,
                 txtCarYear.text.Trim(), string.Empty, (string www) =>
                 {
 
-                    Debug.Log(www.ToString());
-                    var N = JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var N = JSON.Parse(www);
                     if (N != null)
                     {
                         int successCount = N["success"].AsInt;
@@ -170,8 +170,8 @@ public class DriverSignUp_5 : MonoBehaviour
             StartCoroutine(ServiceHelper.UpdateDriverCurrentLocation(DrverID, Address,
                 Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture), Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture), (string www) =>
                 {
-                    Debug.Log(www.ToString());
-                    var N = JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var N = JSON.Parse(www);
                     // A reply that is not JSON counts as no success.
                     int successCount = N == null ? 0 : N["success"].AsInt;
                     if (successCount > 0)

@@ -93,9 +93,9 @@ public class DriverSignup_Picture : MonoBehaviour
             // The message follows the upload's result, once it comes back.
             StartCoroutine(ServiceHelper.UploadDriverImage(DriverID, imageBytes, "driver", (string www) =>
             {
-                Debug.Log(www.ToString());
+                Debug.Log(www);
 
-                var N = JSON.Parse(www.ToString());
+                var N = JSON.Parse(www);
                 int successCount = 0;
                 if (N != null)
                 {

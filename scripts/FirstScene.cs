@@ -98,14 +98,14 @@ public Text btnAuTo3Text;
         imgLoaderBackground.enabled = false;
         // PlayerPrefs.GetInt returns 0 when the key is missing, so a user who has never signed in
         // has ID 0 and is treated as signed out.
-        Int64 cuid = Convert.ToInt64(PlayerPrefs.GetInt("AppCurrentUserID"));
+        Int64 cuid = PlayerPrefs.GetInt("AppCurrentUserID");
         Debug.Log("CurrentUserID:" + cuid);
         ServiceHelper.CurrentUserID = cuid;
         string eml = PlayerPrefs.GetString("AppCurrentUserEmail");
         ServiceHelper.CurrentUserEmail = eml;
         string unm = PlayerPrefs.GetString("AppCurrentUserName");
         ServiceHelper.CurrentUserName = unm;
-        Int64 cdid = Convert.ToInt64(PlayerPrefs.GetInt("AppCurrentDriverID"));
+        Int64 cdid = PlayerPrefs.GetInt("AppCurrentDriverID");
         Debug.Log("CurrentDriverID:" + cdid);
         ServiceHelper.CurrentDriverID = cdid;
         // A signed-in driver (user ID and driver ID both greater than 0) is sent to the trip list
@@ -457,8 +457,8 @@ public Text btnAuTo3Text;
 
             StartCoroutine(ServiceHelper.CreateTrip(1, 0, null, null, null, distance, string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, 0, string.Empty, string.Empty, startPoint, endPoint, DateTime.Now, 0, string.Empty, delegate(string www)
             {
-                Debug.Log(www.ToString());
-                var N = JSON.Parse(www.ToString());
+                Debug.Log(www);
+                var N = JSON.Parse(www);
                 int success_ = N == null ? 0 : N["success"].AsInt;
                 if (success_ == 1)
                 {
@@ -786,8 +786,8 @@ public Text btnAuTo3Text;
         {
             StartCoroutine(ServiceHelper.GetNearestLandFill(LatLng, delegate(string www)
             {
-                Debug.Log(www.ToString());
-                var N = JSON.Parse(www.ToString());
+                Debug.Log(www);
+                var N = JSON.Parse(www);
                 int success = N["success"].AsInt;
                 if (success == 1)
                 {

@@ -34,8 +34,8 @@ public class Forget_Password : MonoBehaviour {
 			{
 
 			string msg = string.Empty;
-			Debug.Log (www.ToString());
-			var obj = JSON.Parse(www.ToString());
+			Debug.Log (www);
+			var obj = JSON.Parse(www);
 			int success = obj["success"].AsInt;
 			msg = obj["Message"].Value;
 

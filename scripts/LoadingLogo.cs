@@ -201,8 +201,8 @@ public class LoadingLogo : MonoBehaviour {
 				www =>
 				{
 					DatabaseStatus.GetComponent<Text>().text = "Connection Open"; 
-					Debug.Log(www.ToString());
-					var obj = JSON.Parse(www.ToString());
+					Debug.Log(www);
+					var obj = JSON.Parse(www);
 					int success = obj["success"].AsInt;
 					if(success == 1)
 					{

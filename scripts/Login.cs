@@ -189,8 +189,8 @@ public class Login : MonoBehaviour
                 // are not sent.
                 StartCoroutine(ServiceHelper.Login(txtEmail.text.Trim(), txtPassword.text.Trim(), (string www) =>
                 {
-                    Debug.Log(www.ToString());
-                    SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
                     // Null means the reply did not parse as JSON.
                     if (jsonData != null)
                     {
@@ -211,7 +211,7 @@ public class Login : MonoBehaviour
                             // else follows the user flow.
                             StartCoroutine(ServiceHelper.GetDriverIDByUserID(UserID, (string driverReply) =>
                             {
-                                SimpleJSON.JSONNode jsonDriverData = SimpleJSON.JSON.Parse(driverReply.ToString());
+                                SimpleJSON.JSONNode jsonDriverData = SimpleJSON.JSON.Parse(driverReply);
                                 DriverID = jsonDriverData["ID"].AsInt;
                                 if (DriverID > 0)
                                 {
@@ -292,8 +292,8 @@ public class Login : MonoBehaviour
         {
             StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID, 2, (string www) =>
             {
-                Debug.Log(www.ToString());
-                SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+                Debug.Log(www);
+                SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
                 int success = jsonData["ID"].AsInt;
                 if (success == 1)
                 {

@@ -73,8 +73,8 @@ public class NotificationList : MonoBehaviour
     {
         StartCoroutine(ServiceHelper.GetNotification(UserID, DriverID, ForUser, (string www) =>
         {
-            Debug.Log(www.ToString());
-            SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
             // An empty reply leaves the shown count unchanged.
             if (jsonData.Count > 0)
             {
@@ -106,8 +106,8 @@ public class NotificationList : MonoBehaviour
 
                 StartCoroutine(ServiceHelper.GetNotification(UserID, DriverID, ForUser, (string www) =>
                 {
-                    Debug.Log(www.ToString());
-                    SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
                     if (jsonData.Count > 0)
                     {
                         int NotificationCount = jsonData["NotificationCount"].AsInt;
@@ -123,21 +123,21 @@ public class NotificationList : MonoBehaviour
                                 notificationDetail.NotificationID = Convert.ToInt64(jsonData["NotificationDetails"][i]["NotificationID"].Value);
                                 notificationDetail.TripID = Convert.ToInt64(jsonData["NotificationDetails"][i]["TripID"].Value);
                                 notificationDetail.UserID = Convert.ToInt64(jsonData["NotificationDetails"][i]["UserID"].Value);
-                                notificationDetail.Description = Convert.ToString(jsonData["NotificationDetails"][i]["Description"].Value);
+                                notificationDetail.Description = jsonData["NotificationDetails"][i]["Description"].Value;
                                 // Convert.ToDateTime parses with the current culture and throws on
                                 // an unreadable date, ending the callback there.
                                 notificationDetail.CreatedDate = Convert.ToDateTime(jsonData["NotificationDetails"][i]["CreatedDate"].Value);
                                 notificationDetail.Read = Convert.ToInt16(jsonData["NotificationDetails"][i]["Read"].Value);
                                 notificationDetail.ForUser = Convert.ToInt16(jsonData["NotificationDetails"][i]["ForUser"].Value);
                                 notificationDetail.DriverID = Convert.ToInt64(jsonData["NotificationDetails"][i]["DriverID"].Value);
-                                notificationDetail.DateDiff = Convert.ToString(jsonData["NotificationDetails"][i]["DateDiff"].Value);
+                                notificationDetail.DateDiff = jsonData["NotificationDetails"][i]["DateDiff"].Value;
                                 notificationDetails.Add(notificationDetail);
                             }
                         }
                     }
                     foreach (var textdata in notificationDetails)
                     {
-                        string ItemData = Convert.ToString(textdata.Description);
+                        string ItemData = textdata.Description;
                         string NotificationData = string.Empty;
                         Debug.Log(ItemData.Length);
                         // Wraps the description for display. For example, 100 characters become
@@ -250,8 +250,8 @@ public class NotificationList : MonoBehaviour
 
             StartCoroutine(ServiceHelper.GetUserTripAndtripToDriverData(TripId, (string www) =>
             {
-                Debug.Log(www.ToString());
-                SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+                Debug.Log(www);
+                SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
                 Debug.Log("Trip Count : " + jsonData["trip"].Count);
                 // Navigation happens only when the reply contains a trip; otherwise the list stays
                 // open.
@@ -284,8 +284,8 @@ public class NotificationList : MonoBehaviour
     {
         StartCoroutine(ServiceHelper.GetTripDetailsByNotificationID(NotificationID, DriverID, (string www) =>
         {
-            Debug.Log(www.ToString());
-            SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
         }));
     }
     /// <summary>

@@ -24,8 +24,8 @@ public class PaymentOption : MonoBehaviour {
 		if (User_Trip_selectCancel.Paid == 0) {
 
 			StartCoroutine ( ServiceHelper.GetBusinessAccount((string www) => {
-				Debug.Log(www.ToString());
-				SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www.ToString());
+				Debug.Log(www);
+				SimpleJSON.JSONNode jsonData = SimpleJSON.JSON.Parse(www);
 				int success=jsonData["success"].AsInt;
 				// Continues only when the account lookup reports success 1.
 				if(success == 1){

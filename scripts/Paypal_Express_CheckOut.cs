@@ -68,9 +68,9 @@ public class Paypal_Express_CheckOut : MonoBehaviour
                 string Expirydate =txtExpirationMM.text.Trim()+txtExpirationYYYY.text.Trim();
 				StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(User_Trip_selectCancel.TripId, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (string www) =>
                                                                          {
-                    Debug.Log(www.ToString());
+                    Debug.Log(www);
 
-					var N = SimpleJSON.JSON.Parse(www.ToString());
+					var N = SimpleJSON.JSON.Parse(www);
 					if (N != null)
 					{
 						int success =N["success"].AsInt;
@@ -163,9 +163,9 @@ public class Paypal_Express_CheckOut : MonoBehaviour
     private void LoadData()
     {
         StartCoroutine(ServiceHelper.GetUserCardDetails(ServiceHelper.CurrentUserID, (string www) => {
-            Debug.Log(www.ToString());
+            Debug.Log(www);
 
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            var N = SimpleJSON.JSON.Parse(www);
             if (N != null)
             {
                 txtCardNumber.text =N["CardNumber"].Value;

@@ -52,9 +52,9 @@ public class RateDriver : MonoBehaviour
     private void LoadData()
     {
         StartCoroutine(ServiceHelper.GetDriverDetalisByDriverID(DriverID, (string www) => {
-            Debug.Log(www.ToString());
+            Debug.Log(www);
 
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            var N = SimpleJSON.JSON.Parse(www);
             if (N != null)
             {
                 txtDriver.text = (N["FirstName"].Value == "null" ? string.Empty : N["FirstName"].Value) + " " + (N["LastName"].Value == "null" ? string.Empty : N["LastName"].Value);
@@ -103,9 +103,9 @@ public class RateDriver : MonoBehaviour
         {
             StartCoroutine(ServiceHelper.GetRateDriverByUser(TripID, UserID, DriverID, SelectedRate,txtRemaks.text, (string www) =>
             {
-                Debug.Log(www.ToString());
+                Debug.Log(www);
 
-                var N = SimpleJSON.JSON.Parse(www.ToString());
+                var N = SimpleJSON.JSON.Parse(www);
                 if (N != null)
                 {
                     msg.enabled = true;

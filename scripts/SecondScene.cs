@@ -329,9 +329,9 @@ public class SecondScene : MonoBehaviour {
 					                         FirstScene.StartPoint, FirstScene.EndPoint, DateTime.Now, estimation,NeedCar,
 					                         (string  www) => {
 						//called when got the www from the call..
-						Debug.Log(www.ToString());
+						Debug.Log(www);
 						
-						var N = JSON.Parse(www.ToString());
+						var N = JSON.Parse(www);
 						
 						// Any reply other than success == 1, including one without that key,
 						// resets the loader so the user can resubmit.
@@ -368,9 +368,9 @@ public class SecondScene : MonoBehaviour {
 					                         FirstScene.StartPoint, FirstScene.EndPoint, DateTime.Now, estimation,NeedCar,
 					                         (string  www) => {
 						
-						Debug.Log(www.ToString());
+						Debug.Log(www);
 						
-						var N = JSON.Parse(www.ToString());
+						var N = JSON.Parse(www);
 						
 						int intSuccess = N["success"].AsInt;
 						if ( intSuccess == 1) {
@@ -472,8 +472,8 @@ public class SecondScene : MonoBehaviour {
 	decimal CalculateFare () {
 		try
 		{
-			decimal fare=Convert.ToDecimal(0);
-			decimal Platform=Convert.ToDecimal(3);
+			decimal fare=0;
+			decimal Platform=3;
 			string Car = CarTypeSelected.text.ToLower();
 			fare = Convert.ToDecimal(FirstScene.distance);
 			int intFare = 0;
@@ -483,55 +483,55 @@ public class SecondScene : MonoBehaviour {
 			// Distances up to 80 are used unchanged. Above 80 the excess is compressed to
 			// distance/50 plus 80. A value between 599 and 600 takes this first branch, because it
 			// is tested first.
-			if (fare>Convert.ToDecimal (80) && fare<Convert.ToDecimal (600))
+			if (fare>80 && fare<600)
 			{
-				fare = Convert.ToDecimal (80) + fare / Convert.ToDecimal (50);
+				fare = 80 + fare / 50;
 			}
-			else if (fare>Convert.ToDecimal (599))
+			else if (fare>599)
 			{
 				// From 600 upward the divisor is 10, so 600 gives 80 + 60 = 140. Under the /50
 				// rule it would give 92, so the fare jumps at this boundary.
-				fare = Convert.ToDecimal (80) + fare / Convert.ToDecimal (10);
+				fare = 80 + fare / 10;
 			}
 			
 			switch(Car){
 			case "bicycle":
 				// A bicycle ignores distance. It starts from 1 before the landfill, 0.65 and
 				// platform steps, so without landfill it gives 3.65, shown as "$ 4".
-				estimation=Convert.ToDecimal(1);
+				estimation=1;
 				break;
 			case "car":
-				estimation=fare*Convert.ToDecimal(1);
+				estimation=fare*1;
 				break;
 			case "suv":
-				estimation=fare*Convert.ToDecimal(1.2f);
+				estimation=fare*1.2m;
 				break;
 			case "minivan":
-				estimation=fare*Convert.ToDecimal(1.3f);
+				estimation=fare*1.3m;
 				break;
 			case "pick up truck":
-				estimation=fare*Convert.ToDecimal(1.8f);
+				estimation=fare*1.8m;
 				break;
 			case "moving truck":
-				estimation=fare*Convert.ToDecimal(2.5f);
+				estimation=fare*2.5m;
 				break;
 			case "tow truck":
-				estimation=fare*Convert.ToDecimal(3f);
+				estimation=fare*3;
 				break;
 			// Any label not listed is priced like a car. Labels are matched in lower case, so the
 			// Select methods' casing does not matter.
 			default:
-				estimation=fare*Convert.ToDecimal(1);
+				estimation=fare*1;
 				break;
 			}
 			
 			if (ServiceHelper.IsLandFill==1) {
-				estimation=estimation + Convert.ToDecimal(30);
+				estimation=estimation + 30;
 			}
 			
 			// The 0.65 factor applies after the landfill surcharge, so the 30 surcharge adds 19.5
 			// to the result. The 3 platform fee is added after it and is not scaled.
-			estimation = estimation *  Convert.ToDecimal(0.65f);
+			estimation = estimation *  0.65m;
 			estimation = estimation +  Platform;
 			
 			

@@ -717,7 +717,7 @@ public class ServiceHelper : MonoBehaviour
         {
             
             decimal miles = Convert.ToDecimal(distance);
-            estimatedfare =Convert.ToDecimal(3)+ miles * Convert.ToDecimal(1.35);
+            estimatedfare =3+ miles * 1.35m;
             estimatedfare = RoundPrice(estimatedfare);
         }
         catch (Exception)

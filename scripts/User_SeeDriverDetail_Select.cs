@@ -46,8 +46,8 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
         // ===================================LOADING DRIVER DETAILS=====================
         StartCoroutine(ServiceHelper.GetDriverDetalisByDriverID(DriverID, (www) =>
         {
-            Debug.Log(www.ToString());
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            var N = SimpleJSON.JSON.Parse(www);
             if (N.Count > 0)
             {
                 txtDriver.text = N["FirstName"].Value +" "+ N["LastName"].Value;
@@ -106,8 +106,8 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
     {
         StartCoroutine(ServiceHelper.GetUserSelectDriver(DriverID, TripId, (www) =>
         {
-            Debug.Log(www.ToString());
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            var N = SimpleJSON.JSON.Parse(www);
             int flag = N["ID"].AsInt;
             if (flag == 1)
             {

@@ -143,9 +143,9 @@ public class User_SignUp_1 : MonoBehaviour
                                                                 , string.Empty
                                                                 , DateTime.Now, (www) =>
                                                                 {
-                                                                    Debug.Log(www.ToString());
+                                                                    Debug.Log(www);
 
-                                                                    var N = SimpleJSON.JSON.Parse(www.ToString());
+                                                                    var N = SimpleJSON.JSON.Parse(www);
                                                                     if (N != null)
                                                                     {
                                                                         int flag = N["success"].AsInt;
@@ -159,8 +159,8 @@ public class User_SignUp_1 : MonoBehaviour
                                                                             {
                                                                                 StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,1, (tripReply) =>
                                                                                 {
-                                                                                    Debug.Log(tripReply.ToString());
-                                                                                    var N1 = SimpleJSON.JSON.Parse(tripReply.ToString());
+                                                                                    Debug.Log(tripReply);
+                                                                                    var N1 = SimpleJSON.JSON.Parse(tripReply);
                                                                                     int flag1 = N1["ID"].AsInt;
                                                                                     if (flag1 == 1)
                                                                                     {
@@ -192,8 +192,8 @@ public class User_SignUp_1 : MonoBehaviour
             {
                 StartCoroutine(ServiceHelper.GetCheckUserNameAvailability(txtUsername.text, (www) =>
                 {
-                    Debug.Log(www.ToString());
-                    var N = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var N = SimpleJSON.JSON.Parse(www);
 
                     if (N != null)
                     {
@@ -224,9 +224,9 @@ public class User_SignUp_1 : MonoBehaviour
                                                                     , string.Empty
                                                                     , DateTime.Now, (saveReply) =>
                                                                     {
-                                                                        Debug.Log(saveReply.ToString());
+                                                                        Debug.Log(saveReply);
 
-                                                                        var N2 = SimpleJSON.JSON.Parse(saveReply.ToString());
+                                                                        var N2 = SimpleJSON.JSON.Parse(saveReply);
                                                                         if (N2 != null)
                                                                         {
                                                                             int flag2 = N2["success"].AsInt;
@@ -240,8 +240,8 @@ public class User_SignUp_1 : MonoBehaviour
                                                                                 {
                                                                                     StartCoroutine(ServiceHelper.UpdateTripByUserID(UserID, TripID,2, (tripReply) =>
                                                                                     {
-                                                                                        Debug.Log(tripReply.ToString());
-                                                                                        var N1 = SimpleJSON.JSON.Parse(tripReply.ToString());
+                                                                                        Debug.Log(tripReply);
+                                                                                        var N1 = SimpleJSON.JSON.Parse(tripReply);
                                                                                         int flag1 = N1["ID"].AsInt;
                                                                                         if (flag1 == 1)
                                                                                         {
@@ -308,8 +308,8 @@ public class User_SignUp_1 : MonoBehaviour
         {
             StartCoroutine(ServiceHelper.GetCheckUserNameAvailability(txtUsername.text, (www) =>
             {
-                Debug.Log(www.ToString());
-                var N = SimpleJSON.JSON.Parse(www.ToString());
+                Debug.Log(www);
+                var N = SimpleJSON.JSON.Parse(www);
                 if (N != null)
                 {
                     int flag = N["success"].AsInt;
@@ -355,9 +355,9 @@ public class User_SignUp_1 : MonoBehaviour
                                                     , string.Empty
                                                     , DateTime.Now, (www) =>
                                                     {
-                                                        Debug.Log(www.ToString());
+                                                        Debug.Log(www);
 
-                                                        var N = SimpleJSON.JSON.Parse(www.ToString());
+                                                        var N = SimpleJSON.JSON.Parse(www);
                                                         if (N != null)
                                                         {
                                                             int flag = N["success"].AsInt;
@@ -382,7 +382,7 @@ public class User_SignUp_1 : MonoBehaviour
     {
         StartCoroutine(ServiceHelper.GetUserDetalisByUserID(UserID, (www) =>
         {
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            var N = SimpleJSON.JSON.Parse(www);
             if (N != null)
             {
                 string s = N["FirstName"].Value;

@@ -89,8 +89,8 @@ public class User_SignUp_2 : MonoBehaviour
                 User_SignUp_1.lname, User_SignUp_1.phone, this.txtAddress.text, this.txtCity.text, this.txtState.text,
                 this.txtCountry.text, this.txtPostalcode.text, DateTime.Now, (string www) =>
                 {
-                    Debug.Log(www.ToString());
-                    var N = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var N = SimpleJSON.JSON.Parse(www);
                     bool success = N != null && N["success"].AsInt == 1;
                     if (success)
                     {

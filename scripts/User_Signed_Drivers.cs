@@ -32,7 +32,7 @@ public class User_Signed_Drivers : MonoBehaviour
         // ===================================READING IS READ OUT==================================================
         StartCoroutine(ServiceHelper.GetUserTripAndtripToDriverData(TripId, (www) =>
         {
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            var N = SimpleJSON.JSON.Parse(www);
             Debug.Log("N['Driver'].Count : " + N["Driver"].Count);
             if (N["Driver"].Count > 0)
             {
@@ -46,7 +46,7 @@ public class User_Signed_Drivers : MonoBehaviour
                     Vector2 sizeDelta = new Vector2(1950, 1200);
                     recordTransform.anchoredPosition = new Vector2(0, -200 - (iCounter * 450));
                     recordTransform.sizeDelta = sizeDelta;
-                    recordPanel.GetComponent<ctrl_Driver>().name.text = Convert.ToString(N["Driver"][iCounter]["Name"].Value);
+                    recordPanel.GetComponent<ctrl_Driver>().name.text = N["Driver"][iCounter]["Name"].Value;
                     int sValue = Convert.ToInt16(N["Driver"][iCounter]["DriverRate"].Value);
                     recordPanel.GetComponent<ctrl_Driver>().Rate.text = "Rate:" + sValue + "/5";
                     Image carImage = recordPanel.GetComponent<ctrl_Driver>().carImage;
@@ -106,8 +106,8 @@ public class User_Signed_Drivers : MonoBehaviour
 
         StartCoroutine(ServiceHelper.GetUserSelectDriver(DriverID, TripId, (www) =>
         {
-            Debug.Log(www.ToString());
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            var N = SimpleJSON.JSON.Parse(www);
             int flag = N["ID"].AsInt;
             if (flag == 1)
             {
@@ -123,8 +123,8 @@ public class User_Signed_Drivers : MonoBehaviour
 
         StartCoroutine(ServiceHelper.GetUserDenyDriver(DriverID, TripId, (www) =>
         {
-            Debug.Log(www.ToString());
-            var N = SimpleJSON.JSON.Parse(www.ToString());
+            Debug.Log(www);
+            var N = SimpleJSON.JSON.Parse(www);
             int flag = N["ID"].AsInt;
             if (flag == 1)
             {

@@ -174,9 +174,9 @@ public class User_StoreList : MonoBehaviour
 									if (page != itemcount || text != SearchText) return;
 									itemcount = itemcount + 1; 
 
-										Debug.Log(www.ToString());
+										Debug.Log(www);
 
-									  var data = SimpleJSON.JSON.Parse(www.ToString());
+									  var data = SimpleJSON.JSON.Parse(www);
                     float nextPos = 0f;
                     if (data != null && data.Count > 0)
                     {
@@ -224,22 +224,22 @@ public class User_StoreList : MonoBehaviour
 
                                     newButton.GetComponent<ctl_StoreItem>().UserID = Convert.ToInt64(data[j]["UserID"].Value);
                                     newButton.GetComponent<ctl_StoreItem>().StoreID = Convert.ToInt64(data[j]["StoreID"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().Username = Convert.ToString(data[j]["Username"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().FirstName = Convert.ToString(data[j]["FirstName"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().LastName = Convert.ToString(data[j]["LastName"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().Phone = Convert.ToString(data[j]["Phone"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().Address = Convert.ToString(data[j]["Address"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().City = Convert.ToString(data[j]["City"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().ProvinceState = Convert.ToString(data[j]["ProvinceState"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().Country = Convert.ToString(data[j]["Country"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().PostalCode = Convert.ToString(data[j]["PostalCode"].Value);
-                                    newButton.GetComponent<ctl_StoreItem>().BusinessName = Convert.ToString(data[j]["BusinessName"].Value);
+                                    newButton.GetComponent<ctl_StoreItem>().Username = data[j]["Username"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().FirstName = data[j]["FirstName"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().LastName = data[j]["LastName"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().Phone = data[j]["Phone"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().Address = data[j]["Address"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().City = data[j]["City"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().ProvinceState = data[j]["ProvinceState"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().Country = data[j]["Country"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().PostalCode = data[j]["PostalCode"].Value;
+                                    newButton.GetComponent<ctl_StoreItem>().BusinessName = data[j]["BusinessName"].Value;
 
                                     newButton.GetComponent<ctl_StoreItem>().Category = Convert.ToInt16(data[j]["Category"].Value);
                                     CategoryId = Convert.ToInt16(data[j]["Category"].Value);
 
-                                    string storename = Convert.ToString(data[j]["BusinessName"].Value);
-                                    string storeaddress = Convert.ToString(data[j]["Address"].Value);
+                                    string storename = data[j]["BusinessName"].Value;
+                                    string storeaddress = data[j]["Address"].Value;
                                     
                                     // Distance is rounded after adding 1, so any value below 0.5
                                     // shows as "1 KM" and 2.4 shows as "3 KM". Convert.ToDecimal

@@ -15,7 +15,7 @@ public class User_StoreProductList : MonoBehaviour
     string ShippingAdressFrom = string.Empty;
     string ShipmentFrLat = string.Empty;
     string ShipmentFrLng = string.Empty;
-    decimal GST = Convert.ToDecimal(.1);
+    decimal GST = .1m;
 
     int itemcount = 1;
     public GameObject Panel;
@@ -231,8 +231,8 @@ public class User_StoreProductList : MonoBehaviour
                 {
                     if (page != itemcount || text != SearchText) return;
                     itemcount = itemcount + 1;
-                    Debug.Log(www.ToString());
-                    var RawResult = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var RawResult = SimpleJSON.JSON.Parse(www);
 
 
                     if (RawResult != null && RawResult.Count > 0)
@@ -270,15 +270,15 @@ public class User_StoreProductList : MonoBehaviour
 
                                 lstProductID.Add(System.Convert.ToInt64(RawResult[i]["ProductID"].Value));
 
-                                newButton.GetComponent<ctl_StoreProductItem>().txtProductname.text = System.Convert.ToString(RawResult[i]["ProductName"].Value);
-                                newButton.GetComponent<ctl_StoreProductItem>().txtProductprice.text = "$" + System.Convert.ToString(RawResult[i]["Price"].Value);
-                                newButton.GetComponent<ctl_StoreProductItem>().txtProductdesc.text = System.Convert.ToString(RawResult[i]["ProductDesc"].Value);
+                                newButton.GetComponent<ctl_StoreProductItem>().txtProductname.text = RawResult[i]["ProductName"].Value;
+                                newButton.GetComponent<ctl_StoreProductItem>().txtProductprice.text = "$" + RawResult[i]["Price"].Value;
+                                newButton.GetComponent<ctl_StoreProductItem>().txtProductdesc.text = RawResult[i]["ProductDesc"].Value;
 
 
                                 //Hidden
                                 newButton.GetComponent<ctl_StoreProductItem>().ProductID = System.Convert.ToInt64(RawResult[i]["ProductID"].Value);
-                                newButton.GetComponent<ctl_StoreProductItem>().Productname = System.Convert.ToString(RawResult[i]["ProductName"].Value);
-                                newButton.GetComponent<ctl_StoreProductItem>().Productdescription = System.Convert.ToString(RawResult[i]["ProductDesc"].Value);
+                                newButton.GetComponent<ctl_StoreProductItem>().Productname = RawResult[i]["ProductName"].Value;
+                                newButton.GetComponent<ctl_StoreProductItem>().Productdescription = RawResult[i]["ProductDesc"].Value;
                                 newButton.GetComponent<ctl_StoreProductItem>().Price = System.Convert.ToDecimal(RawResult[i]["Price"].Value);
 
                                 AddListenerGoNext(newB, newButton, record);
@@ -431,8 +431,8 @@ public class User_StoreProductList : MonoBehaviour
         {
             CartItem Cart = new CartItem();
             Cart.ProductID = Convert.ToInt64(hdnProductID.text);
-            Cart.Productname = Convert.ToString(txtProductName.text);
-            Cart.ProductDesc = Convert.ToString(txtDescription.text);
+            Cart.Productname = txtProductName.text;
+            Cart.ProductDesc = txtDescription.text;
             Cart.Qty = Convert.ToInt16(txtQty.text);
             Cart.Price = Convert.ToDecimal(txtPrice.text);
             Cart.TotalPrice = Convert.ToDecimal(txtTotalPrice.text);
@@ -495,7 +495,7 @@ public class User_StoreProductList : MonoBehaviour
         StartCoroutine(ServiceHelper.Get_UserAddressByUserID(StoreID, (www) =>
         {
 
-            var RawResult = SimpleJSON.JSON.Parse(www.ToString());
+            var RawResult = SimpleJSON.JSON.Parse(www);
             if (RawResult != null && RawResult.Count > 0)
             {
                 ShippingAdressFrom = RawResult["Address"].Value + " " + RawResult["PostalCode"].Value + " " + RawResult["City"].Value + " " + RawResult["ProvinceState"].Value + " " + RawResult["Country"].Value;
@@ -518,7 +518,7 @@ public class User_StoreProductList : MonoBehaviour
 
                 TotalPaybleShipping = ServiceHelper.CalculateShipment("car", distance, discountrate);
 
-                TotalPaybleTax = Convert.ToDecimal(TotalPaybleItemcost * (ServiceHelper.GSTPercentage / 100));
+                TotalPaybleTax = TotalPaybleItemcost * (ServiceHelper.GSTPercentage / 100);
                 
 
                 TotalPaybleItemcost = ServiceHelper.RoundPrice(TotalPaybleItemcost);
@@ -533,7 +533,7 @@ public class User_StoreProductList : MonoBehaviour
                 }
 
 
-                TotalPaybleAmount = Convert.ToDecimal(TotalPaybleItemcost + TotalPaybleTax + TotalPaybleShipping);
+                TotalPaybleAmount = TotalPaybleItemcost + TotalPaybleTax + TotalPaybleShipping;
 
                 string paymentdetails = "(GST inclusive total + Shipping)=(" + (TotalPaybleItemcost + TotalPaybleTax) + "+" + TotalPaybleShipping + ") = $" + TotalPaybleAmount;
 
@@ -644,9 +644,9 @@ public class User_StoreProductList : MonoBehaviour
         StartCoroutine(ServiceHelper.POST_SaveOrder(ServiceHelper.Tripdetails, ServiceHelper.Ordermaster, ServiceHelper.OrderChild, (www) =>
         {
 
-            Debug.Log(www.ToString());
+            Debug.Log(www);
 
-            var RawResult = SimpleJSON.JSON.Parse(www.ToString());
+            var RawResult = SimpleJSON.JSON.Parse(www);
             
             if (RawResult != null && RawResult.Count > 0)
             {
@@ -703,9 +703,9 @@ public class User_StoreProductList : MonoBehaviour
                 StartCoroutine(ServiceHelper.Login(txtEmail.text.Trim(), txtPassword.text.Trim(), (www) =>
                 {
 
-                    Debug.Log(www.ToString());
+                    Debug.Log(www);
 
-                    var RawResult = SimpleJSON.JSON.Parse(www.ToString());
+                    var RawResult = SimpleJSON.JSON.Parse(www);
 
                     if (RawResult != null)
                     {
@@ -804,9 +804,9 @@ public class User_StoreProductList : MonoBehaviour
 
                 StartCoroutine(ServiceHelper.GetCheckUserNameAvailability(txtUsername.text, (www) =>
                 {
-                    Debug.Log(www.ToString());
+                    Debug.Log(www);
 
-                    var RawResult = SimpleJSON.JSON.Parse(www.ToString());
+                    var RawResult = SimpleJSON.JSON.Parse(www);
                     if (RawResult != null)
                     {
                         int IsAvailable = RawResult["success"].AsInt;
@@ -818,8 +818,8 @@ public class User_StoreProductList : MonoBehaviour
                             StartCoroutine(ServiceHelper.GetInserUpdateUser(mode, 0, txtUsername.text.Trim(), txtPasswordReg.text.Trim(), txtFname.text.Trim(), txtLname.text.Trim(), txtPhone.text.Trim(), string.Empty, string.Empty, string.Empty, string.Empty, string.Empty, System.DateTime.Now, (saveReply) =>
                             {
 
-                                Debug.Log(saveReply.ToString());
-                                var UserRawResult = SimpleJSON.JSON.Parse(saveReply.ToString());
+                                Debug.Log(saveReply);
+                                var UserRawResult = SimpleJSON.JSON.Parse(saveReply);
 
                                 if (UserRawResult != null)
                                 {
@@ -936,8 +936,8 @@ public class User_StoreProductList : MonoBehaviour
 
                 StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(TripID, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (www) =>
                 {
-                    Debug.Log(www.ToString());
-                    var VerificationRawResult = SimpleJSON.JSON.Parse(www.ToString());
+                    Debug.Log(www);
+                    var VerificationRawResult = SimpleJSON.JSON.Parse(www);
 
                     if (VerificationRawResult != null)
                     {

@@ -21,8 +21,8 @@ public class User_Trip_selectCancel : MonoBehaviour
 
         StartCoroutine(ServiceHelper.GetTripDetailsByTripID(TripId, (string www) =>
         {
-            Debug.Log(www.ToString());
-            var N = JSON.Parse(www.ToString());
+            Debug.Log(www);
+            var N = JSON.Parse(www);
             if (N != null)
             {
                 Fare = N["EstimatedFare"].Value;

@@ -116,8 +116,8 @@ public class User_ViewTripDetails : MonoBehaviour {
 	/// </summary>
 	void LoadData(){
 		StartCoroutine (ServiceHelper.GetTripViewDetails (TripID, (string www) => {
-			Debug.Log (www.ToString ());
-			var tripDetails = JSON.Parse(www.ToString());
+			Debug.Log (www);
+			var tripDetails = JSON.Parse(www);
 			
 			if (tripDetails != null) {
 				string CurrentLocation=tripDetails ["CurrentLocation"].Value;
@@ -211,8 +211,8 @@ public class User_ViewTripDetails : MonoBehaviour {
 	/// </summary>
 	public void Pay(){
 		StartCoroutine (ServiceHelper.GetBusinessAccount(( string www) =>{
-			Debug.Log (www.ToString ());
-			var resp1 = JSON.Parse(www.ToString());
+			Debug.Log (www);
+			var resp1 = JSON.Parse(www);
 			int success = resp1["success"].AsInt;
 			if (success == 1) {
 				string BusinessAccount=resp1["BusinessAccount"].Value;
@@ -409,8 +409,8 @@ public class User_ViewTripDetails : MonoBehaviour {
 		{
 			StartCoroutine(ServiceHelper.GetRateDriverByUser(TripID,UserID,DriverID, like,string.Empty ,(string www) =>
 			                                                 {
-				Debug.Log(www.ToString());
-				var resp1 = JSON.Parse(www.ToString());
+				Debug.Log(www);
+				var resp1 = JSON.Parse(www);
 				
 				if(resp1!=null){
 					
@@ -444,8 +444,8 @@ public class User_ViewTripDetails : MonoBehaviour {
 		StartCoroutine(ServiceHelper.GetRateDriverByUser(TripID,UserID,DriverID, like,string.Empty ,(string www) =>
 		{
 				
-				Debug.Log(www.ToString());
-				var resp1 = JSON.Parse(www.ToString());
+				Debug.Log(www);
+				var resp1 = JSON.Parse(www);
 				
 				if(resp1!=null){
 						

@@ -36,8 +36,8 @@ public class test_scene_scrollview : MonoBehaviour {
 		
 		StartCoroutine (ServiceHelper.GetUserTripByUserID (ServiceHelper.CurrentUserID, (string www) => {
 			
-			Debug.Log (www.ToString ());
-			var resp1 = JSON.Parse (www.ToString ());
+			Debug.Log (www);
+			var resp1 = JSON.Parse (www);
 			float LastBtnPositionY=0;
 			// An empty reply leaves the existing rows in place. Old rows are destroyed only when
 			// at least one trip came back.
@@ -51,22 +51,22 @@ public class test_scene_scrollview : MonoBehaviour {
 				for(int i=0;i<resp1.Count;i++){
 					
 					string Status=string.Empty;
-					if(resp1[i]["Status"].Value.ToString()=="New"){
+					if(resp1[i]["Status"].Value=="New"){
 						Status="Waiting for You To Confirm";
 					}else{
-						Status=Convert.ToString(resp1[i]["Status"].Value);
+						Status=resp1[i]["Status"].Value;
 					}
 					string txtInfo=string.Empty+"$"
 						+Convert.ToDecimal(resp1[i]["EstimatedFare"].Value)+" "
-							+Convert.ToString(resp1[i]["GoodDescription"].Value)
+							+resp1[i]["GoodDescription"].Value
 							+"\n";
 					txtInfo=txtInfo+Status+"\n";
 					
 					txtInfo=txtInfo+"From: "
-						+Convert.ToString(resp1[i]["StartPoint"].Value)
+						+resp1[i]["StartPoint"].Value
 							+"\n";
 					txtInfo=txtInfo+"To: "
-						+Convert.ToString(resp1[i]["EndPoint"].Value).Replace("|","\n")
+						+resp1[i]["EndPoint"].Value.Replace("|","\n")
 							;
 					
 					// The line count sets the row height. Each "|" in EndPoint becomes an extra
@@ -96,17 +96,17 @@ public class test_scene_scrollview : MonoBehaviour {
 					
 					if (Paid == 0) {
 						string TripDescription=@"Fare($): "+Convert.ToDecimal(resp1[i]["EstimatedFare"].Value)+"\n\n";
-						TripDescription=TripDescription+"\nStart: "+Convert.ToString(resp1[i]["StartPoint"].Value)+"\n";
-						TripDescription=TripDescription+"\nEnd: "+Convert.ToString(resp1[i]["EndPoint"].Value).Replace("|","\n")+"\n";
-						TripDescription=TripDescription+"\nPackage: "+Convert.ToString(resp1[i]["GoodDescription"].Value)+"\n\n";
+						TripDescription=TripDescription+"\nStart: "+resp1[i]["StartPoint"].Value+"\n";
+						TripDescription=TripDescription+"\nEnd: "+resp1[i]["EndPoint"].Value.Replace("|","\n")+"\n";
+						TripDescription=TripDescription+"\nPackage: "+resp1[i]["GoodDescription"].Value+"\n\n";
 						
 						// Each unpaid trip overwrites these statics. After the loop they describe
 						// the last unpaid trip in the list.
 						User_UnPaidTrip.TripDescription=TripDescription;
 						User_UnPaidTrip.tripid=Convert.ToInt64(resp1[i]["TripID"].Value);
 						User_UnPaidTrip.fare=Convert.ToString(Convert.ToDecimal(resp1[i]["EstimatedFare"].Value));
-						User_UnPaidTrip.start=Convert.ToString(resp1[i]["StartPoint"].Value);
-						User_UnPaidTrip.end=Convert.ToString(resp1[i]["EndPoint"].Value).Replace("|","\n");
+						User_UnPaidTrip.start=resp1[i]["StartPoint"].Value;
+						User_UnPaidTrip.end=resp1[i]["EndPoint"].Value.Replace("|","\n");
 					}
 					// This runs after txtInfo is built, so the signed-up count changes only the
 					// row's Status field, not its visible text. Status is then cut to 30
@@ -161,7 +161,7 @@ public class test_scene_scrollview : MonoBehaviour {
 	/// </summary>
 	private void GoNext(GameObject newButton)
 	{
-		User_MyTrip.SelectedTripId=System.Convert.ToInt64( newButton.GetComponent<ctl_UserTripItem> ().TripID);
+		User_MyTrip.SelectedTripId=newButton.GetComponent<ctl_UserTripItem> ().TripID;
 		User_MyTrip.Paid=newButton.GetComponent<ctl_UserTripItem> ().Paid;
 		
 		
