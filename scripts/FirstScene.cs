@@ -101,10 +101,8 @@ public Text btnAuTo3Text;
         Int64 cuid = PlayerPrefs.GetInt("AppCurrentUserID");
         Debug.Log("CurrentUserID:" + cuid);
         ServiceHelper.CurrentUserID = cuid;
-        string eml = PlayerPrefs.GetString("AppCurrentUserEmail");
-        ServiceHelper.CurrentUserEmail = eml;
-        string unm = PlayerPrefs.GetString("AppCurrentUserName");
-        ServiceHelper.CurrentUserName = unm;
+        ServiceHelper.CurrentUserEmail = PlayerPrefs.GetString("AppCurrentUserEmail");
+        ServiceHelper.CurrentUserName = PlayerPrefs.GetString("AppCurrentUserName");
         Int64 cdid = PlayerPrefs.GetInt("AppCurrentDriverID");
         Debug.Log("CurrentDriverID:" + cdid);
         ServiceHelper.CurrentDriverID = cdid;
@@ -181,7 +179,6 @@ public Text btnAuTo3Text;
                 // access granted and location value could be retrieved
                 gpsInit = true;
                 currentGPSPosition = Input.location.lastData;
-                string ret = "::" + currentGPSPosition.latitude +"//"+ currentGPSPosition.longitude;
                 latstring = Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture);
                 lonstring = Convert.ToString(currentGPSPosition.longitude, CultureInfo.InvariantCulture);
                 PlayerPrefs.SetString("CurrentLocationLat", latstring);
@@ -533,8 +530,7 @@ public Text btnAuTo3Text;
     {
 
 		string Loc = txtTo.text;
-        List<string> found = new List<string>();
-        found=GoogleMapHelper.GetLocation(Loc, CurrentLocationLat, CurrentLocationLon);
+        List<string> found = GoogleMapHelper.GetLocation(Loc, CurrentLocationLat, CurrentLocationLon);
         // Clears both suggestion lists, so typing in one field also hides the suggestions showing
         // for the other field.
         ClearAllAutoCompleteText();
@@ -720,8 +716,7 @@ public Text btnAuTo3Text;
             {
                 // access granted and location value could be retrieved
                 gpsInit = true;
-                string xxy = RetrieveGPSData();
-                txtFrom.text = xxy;
+                txtFrom.text = RetrieveGPSData();
 
             }
         }
@@ -749,8 +744,7 @@ public Text btnAuTo3Text;
             {
                 // access granted and location value could be retrieved
                 gpsInit = true;
-                string xxy = RetrieveGPSData();
-                txtTo.text = xxy;
+                txtTo.text = RetrieveGPSData();
 
             }
         }
@@ -767,7 +761,6 @@ public Text btnAuTo3Text;
             // lastData holds the most recent fix known to the service. This can be stale or zero
             // if no fix has arrived yet.
             currentGPSPosition = Input.location.lastData;
-            string ret = "::" + currentGPSPosition.latitude +"//"+ currentGPSPosition.longitude;
             
 			// Converts the last GPS fix into an address through a reverse lookup, and the result
 			// is written into the address field.

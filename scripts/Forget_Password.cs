@@ -33,13 +33,9 @@ public class Forget_Password : MonoBehaviour {
 		StartCoroutine (ServiceHelper.GetForgetPassword (txtEmail.text, (www) => 
 			{
 
-			string msg = string.Empty;
 			Debug.Log (www);
 			var obj = JSON.Parse(www);
-			int success = obj["success"].AsInt;
-			msg = obj["Message"].Value;
-
-			txtmsg.text =msg;
+			txtmsg.text = obj["Message"].Value;
 
 
 				

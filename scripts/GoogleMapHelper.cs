@@ -270,8 +270,7 @@ public class GoogleMapHelper : MonoBehaviour {
             doc.XmlResolver = null;
             doc.Load(Url);
             XmlNode node = doc.SelectSingleNode("/GeocodeResponse/result/geometry/location");
-            string Lat_text = node.SelectSingleNode("lat").InnerText;
-            return Lat_text;
+            return node.SelectSingleNode("lat").InnerText;
         }
         catch
         {
@@ -293,8 +292,7 @@ public class GoogleMapHelper : MonoBehaviour {
             doc.XmlResolver = null;
             doc.Load(Url);
             XmlNode node = doc.SelectSingleNode("/GeocodeResponse/result/geometry/location");
-            string Lon_text = node.SelectSingleNode("lng").InnerText;
-            return Lon_text;
+            return node.SelectSingleNode("lng").InnerText;
         }
         catch
         {

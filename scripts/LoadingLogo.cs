@@ -257,7 +257,6 @@ public class LoadingLogo : MonoBehaviour {
             currentGPSPosition = Input.location.lastData;
 
 
-            string GPSLatLongName = "::" + currentGPSPosition.latitude + "//" + currentGPSPosition.longitude;
 
 
 

@@ -29,11 +29,7 @@ public class PaymentOption : MonoBehaviour {
 				int success=jsonData["success"].AsInt;
 				// Continues only when the account lookup reports success 1.
 				if(success == 1){
-					string businessID=jsonData["BusinessAccount"].Value;
 					
-					string description="Delivery Charge Trip ID "+User_Trip_selectCancel.TripId;
-					string price=User_Trip_selectCancel.Fare;
-					string currency="CAD";
 					
 					string siteurl = ServiceHelper.SiteUrl;
 					siteurl = siteurl + "paypal/index?tripid=" + User_Trip_selectCancel.TripId;

@@ -65,7 +65,6 @@ public class Paypal_Express_CheckOut : MonoBehaviour
                 PlayerPrefs.SetString("ExpiryDateYYYY",txtExpirationYYYY.text.Trim());
                 PlayerPrefs.DeleteKey("CVV");
 
-                string Expirydate =txtExpirationMM.text.Trim()+txtExpirationYYYY.text.Trim();
 				StartCoroutine(ServiceHelper.GetAuthorizeddotnetExpress(User_Trip_selectCancel.TripId, txtCardNumber.text.Trim(), txtSecuritycode.text.Trim(), txtExpirationMM.text.Trim(), txtExpirationYYYY.text.Trim(), (string www) =>
                                                                          {
                     Debug.Log(www);

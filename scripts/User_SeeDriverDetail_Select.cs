@@ -66,8 +66,7 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
         yield return imageURLWWW;
         if (imageURLWWW.texture != null)
         {
-            Sprite sprite = new Sprite();
-            sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+            Sprite sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgDriver.sprite = sprite;
             txtDriverLoad.enabled = false;
             ImgDriverLoading.SetActive(false);
@@ -82,8 +81,7 @@ public class User_SeeDriverDetail_Select : MonoBehaviour
         yield return imageURLWWW;
         if (imageURLWWW.texture != null)
         {
-            Sprite sprite = new Sprite();
-            sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+            Sprite sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgCar.sprite = sprite;
             ImgCarLoading.SetActive(false);
         }

@@ -55,8 +55,7 @@ public class User_SeePackage : MonoBehaviour
         {
             // Each read of texture makes a new one, so it is read once.
             Texture2D texture = imageURLWWW.texture;
-            Sprite sprite = new Sprite();
-            sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
+            Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
             imgPackage.sprite = sprite;
             imgLoader.enabled = false;
         }

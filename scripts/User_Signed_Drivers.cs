@@ -79,8 +79,7 @@ public class User_Signed_Drivers : MonoBehaviour
         yield return imageURLWWW;
         if (imageURLWWW.texture != null)
         {
-            Sprite sprite = new Sprite();
-            sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+            Sprite sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgDriver.sprite = sprite;
         }
         yield return null;
@@ -93,8 +92,7 @@ public class User_Signed_Drivers : MonoBehaviour
         yield return imageURLWWW;
         if (imageURLWWW.texture != null)
         {
-            Sprite sprite = new Sprite();
-            sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+            Sprite sprite = Sprite.Create(imageURLWWW.texture, new Rect(0f, 0f, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
             imgCar.sprite = sprite;
         }
         yield return null;

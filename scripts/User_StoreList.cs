@@ -177,10 +177,8 @@ public class User_StoreList : MonoBehaviour
 										Debug.Log(www);
 
 									  var data = SimpleJSON.JSON.Parse(www);
-                    float nextPos = 0f;
                     if (data != null && data.Count > 0)
                     {
-                        int cnt = 1;
 
                         for (int j = 0; j < data.Count; j++)
                         {
@@ -587,7 +585,6 @@ public class User_StoreList : MonoBehaviour
                 gpsInit = true;
                 currentGPSPosition = Input.location.lastData;
 
-					string lStr = "::" + currentGPSPosition.latitude + "//" + currentGPSPosition.longitude;
                 
 
                 Lat = Convert.ToString(currentGPSPosition.latitude, CultureInfo.InvariantCulture);

@@ -217,7 +217,6 @@ public class User_ViewTripDetails : MonoBehaviour {
 			if (success == 1) {
 				string BusinessAccount=resp1["BusinessAccount"].Value;
 				string item_name="Delivery Charge Trip ID "+TripID;
-				string amount=Fare;
 				string currency_code="CAD";
 				string paypalurl=ServiceHelper.paypalurl;
 				paypalurl=paypalurl+"&business="+BusinessAccount;
@@ -343,8 +342,7 @@ public class User_ViewTripDetails : MonoBehaviour {
 		yield return imageURLWWW;
 		Debug.Log(imageURLWWW.error);
 		if(imageURLWWW.error==null){
-		  Sprite iSprite=new Sprite();
-		  iSprite=Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+		  Sprite iSprite=Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
 		  imgDriver.GetComponent<Image>().sprite=iSprite;
 		  loader.enabled=false;
 		}else{
@@ -353,8 +351,7 @@ public class User_ViewTripDetails : MonoBehaviour {
 			imageURLWWW = new WWW(url);
 			yield return imageURLWWW;
 			if(imageURLWWW.error==null){
-				Sprite iSprite=new Sprite();
-				iSprite=Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
+				Sprite iSprite=Sprite.Create(imageURLWWW.texture, new Rect(0, 0, imageURLWWW.texture.width, imageURLWWW.texture.height), Vector2.zero);
 				imgDriver.GetComponent<Image>().sprite=iSprite;
 				loader.enabled=false;
 			}else{

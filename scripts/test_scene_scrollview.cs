@@ -47,7 +47,6 @@ public class test_scene_scrollview : MonoBehaviour {
 				{
 					Destroy(child.gameObject);
 				}
-				int pre=1;
 				for(int i=0;i<resp1.Count;i++){
 					
 					string Status=string.Empty;
@@ -77,10 +76,6 @@ public class test_scene_scrollview : MonoBehaviour {
 					newButton.transform.SetParent (Panel.transform,false);
 					RectTransform rectTransform = newButton.GetComponent<RectTransform> ();
 					Vector2 mypos = new Vector2 (0f, 0f);
-					int Distance=1;
-					if(pre>3){
-						Distance=10*(pre-3);
-					}
 					rectTransform.anchoredPosition = new Vector2 (0f, -LastBtnPositionY);
 					rectTransform.sizeDelta = mypos;
 					int Paid=Convert.ToInt16(resp1[i]["Paid"].Value);
@@ -125,7 +120,6 @@ public class test_scene_scrollview : MonoBehaviour {
 					}
 					
 					newButton.GetComponent<ctl_UserTripItem> ().txtItemContent.text = txtInfo;
-					pre=num_Rows;
 					// Offset for the next row is 350 plus 80 per line beyond two. For example, 5
 					// lines add 350 + 240 = 590, and 1 line adds 270.
 					float rowHeight=350+(80*(num_Rows-2));
